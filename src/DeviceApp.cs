@@ -76,6 +76,12 @@ namespace KassePelrivexOrdermanSol
         private bool NoBeltPrinterAvailable = false;
         private ORDERMAN.OmanDRV.Hermes.IHermesDevice _device = null;
         private HermesManager.ConnectionType connType;
+        static DeviceApp()
+        {
+            _messagingHandler.ReceivedMessage += delegate { WriteLog.WriteLogFile(new LogFileArgs("ReceivedMessage", "Nachricht vom Orderman empfangen", "DeviceApp")); };
+            _messagingHandler.ConfirmedMessage += delegate { WriteLog.WriteLogFile(new LogFileArgs("ConfirmedMessage", "Nachricht vom Orderman bestätigt", "DeviceApp")); };
+        }
+
         public DeviceApp(IHermesDevice device, string workstation)
         {
             _device = device;
@@ -88,6 +94,7 @@ namespace KassePelrivexOrdermanSol
             {
                 string path = Environment.CurrentDirectory + "\\Resources\\Sol";
                 _device.Resources.Init(path);
+                _messagingHandler.Connect(((ISol)_device).Messaging);
                 bool isLogFileShown = false;
                 // The log file is offered on the power-on screen only for Bluetooth connections
                 // when LoadLogsFromSol is set.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ORDERMANLib;
 using System.Windows.Forms;
 
 namespace KassePelrivexOrdermanSol

@@ -1,4 +1,3 @@
-using ORDERMANLib;
 
 namespace KassePelrivexOrdermanSol
 {

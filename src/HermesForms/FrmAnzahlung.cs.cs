@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using ORDERMAN.OmanDRV.Hermes;
 using ORDERMAN.OmanDRV.Hermes.Data;
 using ORDERMAN.OmanDRV.Hermes.Forms;
-using clsAuswAll;
-using OrdermanFileManagement;
-using HMTools;
 using NLog;
-using KassePelrivexOrdermanSol.HermesForms.Properties;
 
 namespace KassePelrivexOrdermanSol.HermesForms
 {

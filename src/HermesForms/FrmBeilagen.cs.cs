@@ -8,10 +8,7 @@ using ORDERMAN.OmanDRV.Hermes.DataItems;
 using ORDERMAN.OmanDRV.Hermes.Input;
 using ORDERMAN.OmanDRV.Hermes.Messages.FidoMessages;
 
-using clsAuswAll;
-using HMTools;
 using NLog;
-using KassePelrivexOrdermanSol.HermesForms.Properties;
 
 namespace KassePelrivexOrdermanSol.HermesForms
 {

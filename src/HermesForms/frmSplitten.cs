@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using com.pelrivex.kasse.el;
 using NLog;
 using ORDERMAN.OmanDRV.Hermes;
 using ORDERMAN.OmanDRV.Hermes.Forms;

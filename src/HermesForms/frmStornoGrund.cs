@@ -6,7 +6,6 @@ using ORDERMAN.OmanDRV.Hermes;
 using ORDERMAN.OmanDRV.Hermes.Data;
 using ORDERMAN.OmanDRV.Hermes.Forms;
 
-using Hermes.Special.Zusatzinstr;
 
 #endregion
 
