@@ -1750,8 +1750,7 @@ namespace KassePelrivexOrdermanSol
         /// </summary>
         public void PrintBillOnBeltPrinter(OrdermanDaten omdaten)
         {
-            // This reads the stored _omdaten, not the argument, so the flag of the last daten
-            // object set on this instance decides.
+            _omdaten = omdaten;
             if (_omdaten.GetBTServicesList)
             {
                 ISol device = _device as ISol;
