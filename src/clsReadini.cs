@@ -104,6 +104,7 @@ namespace KassePelrivexOrdermanSol
                 // file alone.
                 clsVariablen.hashTischplan = null;
                 clsVariablen.RoomList = null;
+                clsVariablen.UseTischplanG = false;
                 kartenCounter = 0;
                 // Workstation slots; only the first 64 WS entries fit in this array.
                 arWS = new string[64];
