@@ -75,12 +75,12 @@ namespace KassePelrivexOrdermanSol
                     _hermesGeraete[serial] = e.Device;
                 }
                 od.PowerOn();
+                app.ProcessPowerOn(e);
 
                 if (clsVariablen.LoadLogsFromSol && e.ConnectionType == HermesManager.ConnectionType.Bluetooth)
                 {
                     new StartScreen(e.Device).ProcessPowerOn(e);
                 }
-                app.ProcessPowerOn(e);
                 od.OMDaten.HashMenuArtikel = OrdermanFilePCOM.ReadOrdermanArtikelFileMenuCard(ws);
                 if (OrdermanFilePCOM.ReadOrdermanArtikelFile(ws))
                 {
