@@ -200,8 +200,18 @@ namespace ORDERMAN.OmanDRV.Hermes.Forms
         {
         }
 
-        /// <summary>0 to 100.</summary>
-        public int Value { get; set; }
+        private int _value;
+
+        /// <summary>0 to 100; each new value is printed as a progress line of the handheld.</summary>
+        public int Value
+        {
+            get { return _value; }
+            set
+            {
+                _value = value;
+                Owner.Handheld.Progress(value);
+            }
+        }
 
         public int Top { get; set; }
 
