@@ -66,6 +66,12 @@ namespace KassePelrivexOrdermanSol
                 od = new OrdermanDevice(serial, ws, app);
                 od.OMDaten = new OrdermanDaten();
                 od.OMDaten.ShowArtikelNummerInList = _ini.ShowArtikelNummerInList;
+                // Die Karte laut Einstellungen: die erste B-KARTE aus orderman.ini ("1#...").
+                foreach (DictionaryEntry karte in _ini.HashKartenKurzBez)
+                {
+                    if (karte.Value.ToString().StartsWith("1#"))
+                        od.OMDaten.KarteLautEinstellungen = karte.Key.ToString();
+                }
                 od.OMDaten.ElPAYInterface = new KasseElPayInterface.cElPayInterface();
                 od.SetState(this);
                 lock (_geraete)
@@ -483,15 +489,22 @@ namespace KassePelrivexOrdermanSol
                 case clsInstructions.REFRESHTISCH:
                 case clsInstructions.REFRESHTISCHPGUP:
                 case clsInstructions.REFRESHTISCHPGDDN:
+                case clsInstructions.REFRESHGANAME:
+                    app.ShowBonierFensterDelegate(daten);
+                    break;
                 case clsInstructions.REFRESHSUTISCH:
+                    daten.SuTisch = Zeile(1);
+                    app.ShowBonierFensterDelegate(daten);
+                    break;
                 case clsInstructions.REFRESHBEDIENER:
                 case clsInstructions.REFRESHKENAME:
                 case clsInstructions.REFRESHNAME:
-                case clsInstructions.REFRESHGANAME:
+                    daten.Bedienername = Zeile(1);
                     app.ShowBonierFensterDelegate(daten);
                     break;
                 case clsInstructions.TISCHUEBERSPRINGEN:
                 case clsInstructions.TISCHUEBERSPRINGEN_ALT:
+                    daten.Tischnummer = Int64.Parse(Zeile(1).Trim());
                     daten.BRefreshTischnummer = true;
                     app.ShowBonierFensterDelegate(daten);
                     break;
