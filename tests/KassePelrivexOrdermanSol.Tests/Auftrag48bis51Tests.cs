@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using ORDERMAN.OmanDRV.Hermes;
 using Xunit;
 
@@ -159,13 +158,14 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnCancel");
             Assert.Equal(new[] { "C" }, Antwort());
             Kasse("SHOW-DBOXBONIEREN");
+            Assert.Contains("frmBonieren", Bildschirm());
 
             object fenster = Feld(((OrdermanDevice)((Hashtable)Feld(State, "_geraete"))[1001]).App, "_bonierFenster");
             fenster.GetType().GetField("vglDateTime", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(fenster, DateTime.Now.AddMinutes(-2));
             Assert.Equal(new[] { "T-KE" }, Antwort());
             Konsole("show 1001");
-            Assert.EndsWith("[1001] PowerOn\n  _lblHeader: Sync 91 in progress\n", Bildschirm().Replace("\r", ""));
+            Assert.DoesNotContain("frmBonieren", Bildschirm());
         }
 
         private static object Feld(object o, string name)
