@@ -154,8 +154,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             else
             {
-                // Set before writing so a late order card result is ignored after a plain button
-                // choice.
+                // Set before writing so a late order card or NFC result is ignored after a plain
+                // button choice.
                 isCanceld = true;
                 OrdermanFilePCOM.WriteOrdermanFile(((Button)sender).Tag.ToString(), _ws);
                 Destroy();
@@ -227,14 +227,14 @@ namespace KassePelrivexOrdermanSol.HermesForms
         #region     NFC Button
 
         /// <summary>
-        /// NFC read result; only the first successful read is written, later events return early.
+        /// NFC read result; ignored once a button was chosen or a chip already written.
         /// </summary>
         private void nfc_NFCReadUIDFinished(object sender, global::ORDERMAN.OmanDRV.Hermes.DeviceService.NFCReadUIDFinishedEventArgs e)
         {
             string text = string.Empty;
             bool error = true;
 
-            if (nfcread == true) return;
+            if (nfcread == true || isCanceld) return;
             //Read Error !!
             switch (e.Result)
             {

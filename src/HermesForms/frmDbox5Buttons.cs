@@ -156,7 +156,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             else
             {
-                // Set before writing so a late order card result is ignored.
+                // Set before writing so a late order card or NFC result is ignored.
                 isCanceld = true;
                 OrdermanFilePCOM.WriteOrdermanFile(((Button)sender).Tag.ToString(), _ws);
                 Destroy();
@@ -228,14 +228,14 @@ namespace KassePelrivexOrdermanSol.HermesForms
         #region     NFC Button
 
         /// <summary>
-        /// NFC read result; only the first successful read is written.
+        /// NFC read result; ignored once a choice or chip was already written.
         /// </summary>
         private void nfc_NFCReadUIDFinished(object sender, global::ORDERMAN.OmanDRV.Hermes.DeviceService.NFCReadUIDFinishedEventArgs e)
         {
             string text = string.Empty;
             bool error = true;
 
-            if (nfcread == true) return;
+            if (nfcread == true || isCanceld) return;
             //Read Error !!
             switch (e.Result)
             {
