@@ -1104,6 +1104,8 @@ namespace KassePelrivexOrdermanSol
                     }
                     if (_kidisp == null)
                         _kidisp = new HermesForms.frmKiDisp(_device, _ws, param, _omdaten);
+                    else
+                        _kidisp.Liste = param;
                     _kidisp.Show();
                 }
             }

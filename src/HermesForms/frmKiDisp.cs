@@ -37,6 +37,18 @@ namespace KassePelrivexOrdermanSol.HermesForms
             this.lblRedisp.Text = "Interne Konten";
         }
 
+        /// <summary>
+        /// The accounts of a later SHOW-KIDISP for the cached form; OnShown draws them.
+        /// </summary>
+        public List<string> Liste
+        {
+            set
+            {
+                _list = value;
+                _oldIndex = -1;
+            }
+        }
+
         protected override void OnLoad()
         {
             this._isInAction = false;
