@@ -586,9 +586,8 @@ namespace KassePelrivexOrdermanSol
 
         public static string GetVorz(string text)
         {
-            int d = 0;
-            // Only whole numbers are read, so "-1.5" does not parse and yields "+".
-            if (int.TryParse(text, out d))
+            decimal d = 0;
+            if (decimal.TryParse(text, out d))
             {
                 if (d < 0)
                     return "-";

@@ -44,6 +44,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
         void frmDboxBdDisp_Shown(object sender, EventArgs e)
         {
             _isInAction = false;
+            _uebergabe = string.Empty;
+            _oldIndex = -1;
             // Reloaded on every show so the dialog reflects the current list.
             _list = _omdaten.BDList;
             RefreshList();

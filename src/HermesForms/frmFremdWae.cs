@@ -182,8 +182,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         _isInAction = false;
                         return;
                     }
-                    // The till receives the sign, a "|" separator, then the numeric value.
-                    OrdermanFilePCOM.WriteOrdermanFile(clsHelpFunc.GetVorz(Eingabe) + "|" + clsHelpFunc.ConStringToDoubleString(Eingabe), _ws);
+                    // The till receives the sign, a "|" separator, then the value without its sign.
+                    OrdermanFilePCOM.WriteOrdermanFile(clsHelpFunc.GetVorz(Eingabe) + "|" + clsHelpFunc.ConStringToDoubleString(Eingabe.Replace("-", string.Empty)), _ws);
                 }
                 base.Hide();
             }

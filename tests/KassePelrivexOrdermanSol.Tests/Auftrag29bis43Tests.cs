@@ -11,19 +11,201 @@ namespace KassePelrivexOrdermanSol.Tests
         }
 
         [Fact]
+        public void TischUebergabe()
+        {
+            Kasse("SHOW-DBOXTISCHUEB", "|0|2");
+            Assert.Contains("Label115: Tisch Übernahme", Bildschirm());
+            Konsole("tap 1001 btnOk");
+            Assert.Contains("Es wurde kein Bediener eingegeben!", Bildschirm());
+            Assert.True(KeineAntwort());
+            Konsole("tap 1001 Ok");
+            Konsole("text 1001 txtBediener 12");
+            Konsole("text 1001 txtTisch 3.5");
+            Konsole("tap 1001 btnOk");
+            Assert.Equal(new[] { "OK", "12|0000000000000350|" }, Antwort());
+        }
+
+        [Fact]
+        public void TischUebergabeFragtBelegteTischeUndBedienerNach()
+        {
+            Kasse("SHOW-DBOXTISCHUEB", "7|1200|1");
+            Assert.Contains("txtTisch: 12", Bildschirm());
+            Konsole("tap 1001 btnBelTische");
+            Assert.Equal(new[] { "ORDISP", "7|" }, Antwort());
+            Kasse("SHOW-DBOXTISCHUEB", "7|1200|1");
+            Konsole("tap 1001 btnBediener");
+            Assert.Equal(new[] { "BDDISP" }, Antwort());
+            Kasse("SHOW-DBOXTISCHUEB", "7|1200|1");
+            Konsole("tap 1001 btnCancel");
+            Assert.Equal(new[] { "C" }, Antwort());
+        }
+
+        [Fact]
         public void ZimmerWahl()
         {
             File.WriteAllLines(Path.Combine(Ordner, "om", "kazi.txt"), new[] { "Zeller|3|x|x|0", "Adam|12.5|x|x|7", "Huber|20|x|x|4" }, Ansi);
             Kasse("SHOW-DBOXBUDISP", "0Z1");
-            Zeige();
+            Assert.Contains("lstZimmer[0]: 3 | Zeller", Bildschirm());
             Konsole("tap 1001 btnOK");
             Assert.True(KeineAntwort());
             Konsole("tap 1001 btnRefresh");
-            Zeige();
+            Assert.Contains("Label276: Sortierung nach Name\n  lstZimmer[0]: 12 | Adam", Bildschirm().Replace("\r", ""));
             Konsole("row 1001 lstZimmer 0");
             Konsole("tap 1001 btnOK");
-            Zeige();
             Assert.Equal(new[] { "  12.5|0007|" }, Antwort());
+        }
+
+        [Fact]
+        public void ZimmerAusBuchungsdateiUndAbbruch()
+        {
+            Lege("BU001.txt", "Gruber|101|x|x|5", "Lang|102|x|x|");
+            Kasse("SHOW-DBOXBUDISP", "1");
+            Konsole("row 1001 lstZimmer 1");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "   102|0000|" }, Antwort());
+            Kasse("SHOW-DBOXBUDISP", "0N");
+            Assert.Equal(new[] { "C" }, Antwort());
+        }
+
+        [Fact]
+        public void GastWahl()
+        {
+            Kasse("SHOW-DBOXGADISP", "K");
+            Assert.Equal(new[] { "CANCELGA" }, Antwort());
+            Kasse("REFRESH-GA", "MAI|Maier|300|K", "HUB|Huber|0|S", "OTT|Otto|1200|");
+            Kasse("SHOW-DBOXGADISP", "K");
+            Assert.Contains("lstGa[0]: Maier | 3", Bildschirm());
+            Konsole("row 1001 lstGa 0");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "MAI     |300" }, Antwort());
+            Kasse("SHOW-DBOXGADISP", "1");
+            Konsole("row 1001 lstGa 1");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OTT     |1200" }, Antwort());
+        }
+
+        [Fact]
+        public void BedienerWahl()
+        {
+            Kasse("SHOW-DBOXBDDISP");
+            Assert.Equal(new[] { "C" }, Antwort());
+            Kasse("REFRESH-BD", "7|Anna", "12|Bernd");
+            Kasse("SHOW-DBOXBDDISP");
+            Zeige();
+            Konsole("row 1001 lstBD 1");
+            Konsole("tap 1001 btnBDOk");
+            Assert.Equal(new[] { "OK", "12|" }, Antwort());
+            Kasse("SHOW-DBOXBDDISP");
+            Zeige();
+            Konsole("tap 1001 btnBDOk");
+            Assert.Equal(new[] { "C" }, Antwort());
+        }
+
+        private static string ZahlZeile(string art)
+        {
+            return "X|+|000002550|+|000001000|001000000|" + art + "|Rest|"
+                + "EUR|Bar|+|000001000|+|0|" + "EUR|Karte|+|000000550|+|2|" + "|||||0|" + "|||||0|";
+        }
+
+        [Fact]
+        public void Zahlung()
+        {
+            Kasse("REFRESH-ZLGZART", "BAR   Bar", "KK    Kreditkarte");
+            Kasse("REFRESH-ZLGWAE", "EUR", "CHF");
+            Kasse("SHOW-DBOXZLG", ZahlZeile("Bar"), "|||||0||||||0||||||0||||||0|");
+            Zeige();
+            Konsole("tap 1001 btnKomma");
+            Konsole("tap 1001 b1");
+            Konsole("tap 1001 b2");
+            Konsole("tap 1001 btnOK");
+            Zeige();
+            Assert.Equal(new[] { "OK", "+|000001200|" }, Antwort());
+            Kasse("SHOW-DBOXZLG", ZahlZeile("Karte"), "|||||0||||||0||||||0||||||0|");
+            Zeige();
+            Konsole("row 1001 listItems 1");
+            Assert.Equal(new[] { "ZART", "KK    Kreditkarte|+|000000000|" }, Antwort());
+            Kasse("SHOW-DBOXZLG", ZahlZeile("Karte"), "|||||0||||||0||||||0||||||0|");
+            Konsole("tap 1001 btnWae");
+            Konsole("row 1001 listItems 1");
+            Assert.Equal(new[] { "WAE", "CHF|" }, Antwort());
+            Konsole("tap 1001 btnAlteWerte");
+            Assert.Equal(new[] { "ALT" }, Antwort());
+            Kasse("DEL-DBOXZLG");
+            Zeige();
+        }
+            [Fact]
+        public void FremdwaehrungBetrag()
+        {
+            Kasse("SHOW-DBOXFWBETRAG", "+|1234");
+            Assert.Contains("txtEingabe: 12.34", Bildschirm());
+            Konsole("text 1001 txtEingabe 12x");
+            Konsole("tap 1001 btnOK");
+            Assert.True(KeineAntwort());
+            Assert.Contains("txtEingabe: 0", Bildschirm());
+            Konsole("text 1001 txtEingabe 45.5");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "+|0004550" }, Antwort());
+            Kasse("SHOW-DBOXFWBETRAG", "-|500");
+            Zeige();
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "-|0000500" }, Antwort());
+        }
+
+        [Fact]
+        public void Rechnungstraeger()
+        {
+            Kasse("SHOW-DBOXRETRZI", "0|+123");
+            Zeige();
+            Konsole("text 1001 txtEingabe -5");
+            Konsole("tap 1001 btnOK");
+            Assert.True(KeineAntwort());
+            Konsole("text 1001 txtEingabe 77");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "+77   " }, Antwort());
+            Kasse("REFRESH-RETR", "1|+123");
+            Zeige();
+            Konsole("tap 1001 btnRetrZi");
+            Assert.Equal(new[] { "BUDISP|+123  " }, Antwort());
+            Kasse("SHOW-DBOXRETRZI", "");
+            Konsole("tap 1001 btnCancel");
+            Assert.Equal(new[] { "C" }, Antwort());
+        }
+
+        [Fact]
+        public void AnzahlGutscheine()
+        {
+            Kasse("SHOW-DBOXANZAHLGUTSCHEINE", "");
+            Zeige();
+            Konsole("text 1001 txtEingabe x");
+            Konsole("tap 1001 btnOK");
+            Assert.True(KeineAntwort());
+            Konsole("text 1001 txtEingabe 3");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "+|0003|" }, Antwort());
+            Kasse("SHOW-DBOXANZAHLGUTSCHEINE", "");
+            Konsole("tap 1001 btnCancel");
+            Assert.Equal(new[] { "C" }, Antwort());
+        }
+
+        [Fact]
+        public void AnzahlGaeste()
+        {
+            Kasse("SHOW-DBOXANZAHLGAESTE", "");
+            Zeige();
+            Konsole("text 1001 txtEingabe ");
+            Konsole("tap 1001 btnOK");
+            Assert.True(KeineAntwort());
+            Konsole("text 1001 txtEingabe 12");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "+|00012|" }, Antwort());
+            Kasse("SHOW-DBOXANZAHLGAESTE", "");
+            Zeige();
+            Konsole("text 1001 txtEingabe -2");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "-|00002|" }, Antwort());
+            Kasse("SHOW-DBOXANZAHLGAESTE", "");
+            Konsole("tap 1001 btnCancel");
+            Assert.Equal(new[] { "C" }, Antwort());
         }
     }
 }
