@@ -384,6 +384,7 @@ namespace KassePelrivexOrdermanSol
                 case clsInstructions.SHOWDBOXANZAHLUNG:
                 case clsInstructions.SHOWDBOXZADISP:
                     daten.ShowZaDisp = _anweisung == clsInstructions.SHOWDBOXZADISP;
+                    daten.Daten2 = Zeile(1);
                     app.ShowDboxAnzahlungDelegate(daten);
                     break;
                 case clsInstructions.SHOWDBOXBEILAGENGRUPPE:

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace KassePelrivexOrdermanSol.Tests
@@ -205,6 +206,81 @@ namespace KassePelrivexOrdermanSol.Tests
             Assert.Equal(new[] { "OK", "-|00002|" }, Antwort());
             Kasse("SHOW-DBOXANZAHLGAESTE", "");
             Konsole("tap 1001 btnCancel");
+            Assert.Equal(new[] { "C" }, Antwort());
+        }
+            [Fact]
+        public void GutscheinUndKundennummer()
+        {
+            Kasse("SHOW-DBOXKUNDENNUMMER");
+            Assert.Contains("Label511: Kundennummer:", Bildschirm());
+            Konsole("text 1001 txtNummer falsch");
+            Konsole("tap 1001 btnClear");
+            Assert.Contains("txtNummer: \n", Bildschirm().Replace("\r", ""));
+            Konsole("text 1001 txtNummer k4711");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "K4711|" }, Antwort());
+            Kasse("SHOW-DBOXGUTSCHEINNUMMER");
+            Assert.Contains("Label511: Gutscheincode:", Bildschirm());
+            Konsole("text 1001 txtNummer ab-12");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "AB-12|" }, Antwort());
+            Kasse("SHOW-DBOXGUTSCHEINNUMMER");
+            Konsole("tap 1001 btnCancel");
+            Assert.Equal(new[] { "C" }, Antwort());
+        }
+
+        private static readonly string[] Rechnung =
+        {
+            "101|+|2|4711|Schnitzel|1250|0|0|0|0|1",
+            "102|+|2|900|Pommes|300|0|0|0|0|2",
+            "103|+|3|12|Bier|420|0|0|0|0|0",
+        };
+
+        [Fact]
+        public void RechnungSplitten()
+        {
+            Kasse(new[] { "SHOW-DBOXSPLITT" }.Concat(Rechnung).ToArray());
+            Zeige();
+            Konsole("row 1001 lstSplitt 1 0");
+            Konsole("tap 1001 btn2");
+            Konsole("row 1001 lstSplitt 1 4");
+            Konsole("row 1001 lstSplitt 0 4");
+            Konsole("tap 1001 btnZoom");
+            Zeige();
+            Konsole("tap 1001 btnSpUm");
+            Assert.Equal(new[] { "SPLITTUM", "101|0001", "103|0002" }, Antwort());
+            Kasse(new[] { "SHOW-DBOXSPLITT" }.Concat(Rechnung).ToArray());
+            Zeige();
+            Konsole("tap 1001 btnSpRe");
+            Assert.Equal(new[] { "SPLITTRE", "101|0002", "102|0002", "103|0003" }, Antwort());
+            Kasse(new[] { "SHOW-DBOXSPLITTMB" }.Concat(Rechnung).ToArray());
+            Zeige();
+            Konsole("row 1001 lstSplitt 0 4");
+            Konsole("tap 1001 btnMA");
+            Assert.Equal(new[] { "UEBERNEHMEN", "101|0001" }, Antwort());
+        }
+            [Fact]
+        public void Anzahlung()
+        {
+            Kasse("SHOW-DBOXANZAHLUNG", "1|BAR|+|5000");
+            Assert.Contains("lblRebetr: 50.00", Bildschirm());
+            Konsole("text 1001 txtZaart KK");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "KK|" }, Antwort());
+            Lege("ZA001.txt", "01|Bar|0", "", "02|Scheck|250");
+            Kasse("SHOW-DBOXANZAHLUNG", "1|BAR|-|1250");
+            Assert.Contains("lblRebetr: -12.50", Bildschirm());
+            Konsole("tap 1001 btnUebersicht");
+            Assert.Equal(new[] { "ZADISP" }, Antwort());
+            Kasse("SHOW-DBOXZADISP");
+            Zeige();
+            Konsole("row 1001 lstZa 1");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "02|" }, Antwort());
+            Kasse("SHOW-DBOXANZAHLUNG", "1|BAR");
+            Assert.Equal(new[] { "C" }, Antwort());
+            Kasse("SHOW-DBOXANZAHLUNG", "1|BAR|+|5000");
+            Konsole("tap 1001 btnBack");
             Assert.Equal(new[] { "C" }, Antwort());
         }
     }
