@@ -124,8 +124,10 @@ namespace ORDERMAN.OmanDRV.Hermes.Forms
         public void Append(RecordSet recordSet)
         {
             if (recordSet == null) throw new ArgumentNullException("recordSet");
+            // The list gets rows of its own: what is changed on a row (cells, look) stays off the
+            // record set the handheld keeps, so the next Append shows the records as downloaded.
             foreach (Record record in recordSet.Records)
-                _items.Add(record);
+                _items.Add(record.RowForList());
         }
 
         public void Clear()
@@ -177,6 +179,17 @@ namespace ORDERMAN.OmanDRV.Hermes.Forms
 
         public bool IsExpanded { get; internal set; }
 
+        /// <summary>A copy of this item's cells, Tag and look, as a list row of its own.</summary>
+        internal ListItem RowForList()
+        {
+            ListItem row = new ListItem(_cells.Definition);
+            for (int i = 0; i < _cells.Count; i++)
+                row.Cells[i].Value = _cells[i].Value;
+            row.Tag = Tag;
+            row.TemplateName = TemplateName;
+            return row;
+        }
+
         public void Collapse()
         {
             IsExpanded = false;
@@ -200,6 +213,16 @@ namespace ORDERMAN.OmanDRV.Hermes.Forms
             _cells = new Cell[count];
             for (int i = 0; i < count; i++)
                 _cells[i] = new Cell();
+        }
+
+        internal RecordDefinition Definition
+        {
+            get { return _definition; }
+        }
+
+        internal int Count
+        {
+            get { return _cells.Length; }
         }
 
         public Cell this[int index]

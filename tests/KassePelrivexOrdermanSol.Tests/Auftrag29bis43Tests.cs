@@ -283,5 +283,31 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnBack");
             Assert.Equal(new[] { "C" }, Antwort());
         }
+            private static readonly string[] Beilagen =
+        {
+            "SHOW-DBOXBEILAGENGRUPPE",
+            "501|Pommes|0|Beilagen||1|2|01|7",
+            "502|Reis|0|Beilagen||1|2|01|7",
+            "503|Salat|150|Beilagen||1|2|01|7",
+        };
+
+        [Fact]
+        public void BeilagenGruppe()
+        {
+            Kasse(Beilagen);
+            Zeige();
+            Konsole("row 1001 lstBeil 0 2");
+            Konsole("row 1001 lstBeil 2 2");
+            Konsole("row 1001 lstBeil 1 2");
+            Konsole("row 1001 lstBeil 0 1");
+            Zeige();
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "00000|501|", "00000|502|", "00001|503|" }, Antwort());
+            Kasse(Beilagen);
+            Zeige();
+            Konsole("row 1001 lstBeil 1 2");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "00000|501|", "00001|502|", "00000|503|" }, Antwort());
+        }
     }
 }
