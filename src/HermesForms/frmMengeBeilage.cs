@@ -82,6 +82,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         private void SetFocus()
         {
+            _isInAction = false;
             this.txtMenge.Text = "0";
             txtMenge.SetFocus();
         }
@@ -120,8 +121,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     // Negative entries are rejected by text, even when they pass the bounds check.
                     if (txtMenge.Text.Contains("-"))
                     {
-                        this.txtMenge.Text = "0";
-                        txtMenge.SetFocus();
+                        SetFocus();
                     }
                     else
                     {
@@ -140,6 +140,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         }
                     }
                 }
+                else
+                    SetFocus();
 
             }
             catch (Exception)

@@ -309,5 +309,24 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "OK", "00000|501|", "00001|502|", "00000|503|" }, Antwort());
         }
+            [Fact]
+        public void MengeBeilage()
+        {
+            Kasse("SHOW-DBOXMENGEBEILAGE", "+|3|Pommes|300");
+            Assert.Contains("lblVorhMenge: 3", Bildschirm());
+            Konsole("text 1001 txtMenge 5");
+            Konsole("tap 1001 btnOK");
+            Konsole("text 1001 txtMenge ");
+            Konsole("tap 1001 btnOK");
+            Assert.True(KeineAntwort());
+            Konsole("text 1001 txtMenge 2");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "0002|" }, Antwort());
+            Kasse("SHOW-DBOXMENGEBEILAGE", "+|1|Reis|250");
+            Konsole("text 1001 txtMenge -1");
+            Konsole("tap 1001 btnOK");
+            Konsole("tap 1001 btnCancel");
+            Assert.Equal(new[] { "C" }, Antwort());
+        }
     }
 }
