@@ -6,11 +6,6 @@ namespace KassePelrivexOrdermanSol.Tests
 {
     public class Auftrag29bis43Tests : Kassenlauf
     {
-        private void Zeige()
-        {
-            System.Console.WriteLine(Bildschirm());
-        }
-
         [Fact]
         public void TischUebergabe()
         {
@@ -92,20 +87,21 @@ namespace KassePelrivexOrdermanSol.Tests
             Assert.Equal(new[] { "C" }, Antwort());
             Kasse("REFRESH-BD", "7|Anna", "12|Bernd");
             Kasse("SHOW-DBOXBDDISP");
-            Zeige();
             Konsole("row 1001 lstBD 1");
             Konsole("tap 1001 btnBDOk");
             Assert.Equal(new[] { "OK", "12|" }, Antwort());
             Kasse("SHOW-DBOXBDDISP");
-            Zeige();
             Konsole("tap 1001 btnBDOk");
             Assert.Equal(new[] { "C" }, Antwort());
         }
 
-        private static string ZahlZeile(string art)
+        /// <summary>SHOW-DBOXZLG: rest 25.50, preset 10.00, tenders Bar 10.00 and Karte 2x 5.50.</summary>
+        private void Zahlstand(string zahlungsart)
         {
-            return "X|+|000002550|+|000001000|001000000|" + art + "|Rest|"
-                + "EUR|Bar|+|000001000|+|0|" + "EUR|Karte|+|000000550|+|2|" + "|||||0|" + "|||||0|";
+            string leer = "||+|0|+|0|";
+            Kasse("SHOW-DBOXZLG",
+                "X|+|000002550|+|000001000|001000000|" + zahlungsart + "|Rest|EUR|Bar|+|000001000|+|0|EUR|Karte|+|000000550|+|2|" + leer + leer,
+                leer + leer + leer + leer);
         }
 
         [Fact]
@@ -113,28 +109,37 @@ namespace KassePelrivexOrdermanSol.Tests
         {
             Kasse("REFRESH-ZLGZART", "BAR   Bar", "KK    Kreditkarte");
             Kasse("REFRESH-ZLGWAE", "EUR", "CHF");
-            Kasse("SHOW-DBOXZLG", ZahlZeile("Bar"), "|||||0||||||0||||||0||||||0|");
-            Zeige();
+            Zahlstand("Bar");
+            string bild = Bildschirm();
+            Assert.Contains("lblRebetrag: 25.50", bild);
+            Assert.Contains("lblZart2: Karte 2x", bild);
+            Assert.Contains("listItems[1]: KK    Kreditkarte", bild);
             Konsole("tap 1001 btnKomma");
             Konsole("tap 1001 b1");
             Konsole("tap 1001 b2");
             Konsole("tap 1001 btnOK");
-            Zeige();
             Assert.Equal(new[] { "OK", "+|000001200|" }, Antwort());
-            Kasse("SHOW-DBOXZLG", ZahlZeile("Karte"), "|||||0||||||0||||||0||||||0|");
-            Zeige();
+            Zahlstand("Karte");
+            Assert.Contains("lblZaart: Karte", Bildschirm());
+            Konsole("tap 1001 btnMinus");
+            Konsole("tap 1001 b5");
             Konsole("row 1001 listItems 1");
-            Assert.Equal(new[] { "ZART", "KK    Kreditkarte|+|000000000|" }, Antwort());
-            Kasse("SHOW-DBOXZLG", ZahlZeile("Karte"), "|||||0||||||0||||||0||||||0|");
+            Assert.Equal(new[] { "ZART", "KK    Kreditkarte|-|000000500|" }, Antwort());
+            Zahlstand("Karte");
             Konsole("tap 1001 btnWae");
             Konsole("row 1001 listItems 1");
             Assert.Equal(new[] { "WAE", "CHF|" }, Antwort());
             Konsole("tap 1001 btnAlteWerte");
             Assert.Equal(new[] { "ALT" }, Antwort());
+            Bildschirm();
             Kasse("DEL-DBOXZLG");
-            Zeige();
+            Assert.DoesNotContain("frmAndereZA", Bildschirm());
+            Zahlstand("Bar");
+            Konsole("tap 1001 btnCancel");
+            Assert.Equal(new[] { "C" }, Antwort());
         }
-            [Fact]
+
+        [Fact]
         public void FremdwaehrungBetrag()
         {
             Kasse("SHOW-DBOXFWBETRAG", "+|1234");
@@ -147,7 +152,6 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "+|0004550" }, Antwort());
             Kasse("SHOW-DBOXFWBETRAG", "-|500");
-            Zeige();
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "-|0000500" }, Antwort());
         }
@@ -156,7 +160,6 @@ namespace KassePelrivexOrdermanSol.Tests
         public void Rechnungstraeger()
         {
             Kasse("SHOW-DBOXRETRZI", "0|+123");
-            Zeige();
             Konsole("text 1001 txtEingabe -5");
             Konsole("tap 1001 btnOK");
             Assert.True(KeineAntwort());
@@ -164,7 +167,6 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "+77   " }, Antwort());
             Kasse("REFRESH-RETR", "1|+123");
-            Zeige();
             Konsole("tap 1001 btnRetrZi");
             Assert.Equal(new[] { "BUDISP|+123  " }, Antwort());
             Kasse("SHOW-DBOXRETRZI", "");
@@ -175,15 +177,14 @@ namespace KassePelrivexOrdermanSol.Tests
         [Fact]
         public void AnzahlGutscheine()
         {
-            Kasse("SHOW-DBOXANZAHLGUTSCHEINE", "");
-            Zeige();
+            Kasse("SHOW-DBOXANZAHLGUTSCHEINE");
             Konsole("text 1001 txtEingabe x");
             Konsole("tap 1001 btnOK");
             Assert.True(KeineAntwort());
             Konsole("text 1001 txtEingabe 3");
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "OK", "+|0003|" }, Antwort());
-            Kasse("SHOW-DBOXANZAHLGUTSCHEINE", "");
+            Kasse("SHOW-DBOXANZAHLGUTSCHEINE");
             Konsole("tap 1001 btnCancel");
             Assert.Equal(new[] { "C" }, Antwort());
         }
@@ -191,24 +192,23 @@ namespace KassePelrivexOrdermanSol.Tests
         [Fact]
         public void AnzahlGaeste()
         {
-            Kasse("SHOW-DBOXANZAHLGAESTE", "");
-            Zeige();
+            Kasse("SHOW-DBOXANZAHLGAESTE");
             Konsole("text 1001 txtEingabe ");
             Konsole("tap 1001 btnOK");
             Assert.True(KeineAntwort());
             Konsole("text 1001 txtEingabe 12");
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "OK", "+|00012|" }, Antwort());
-            Kasse("SHOW-DBOXANZAHLGAESTE", "");
-            Zeige();
+            Kasse("SHOW-DBOXANZAHLGAESTE");
             Konsole("text 1001 txtEingabe -2");
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "OK", "-|00002|" }, Antwort());
-            Kasse("SHOW-DBOXANZAHLGAESTE", "");
+            Kasse("SHOW-DBOXANZAHLGAESTE");
             Konsole("tap 1001 btnCancel");
             Assert.Equal(new[] { "C" }, Antwort());
         }
-            [Fact]
+
+        [Fact]
         public void GutscheinUndKundennummer()
         {
             Kasse("SHOW-DBOXKUNDENNUMMER");
@@ -240,26 +240,23 @@ namespace KassePelrivexOrdermanSol.Tests
         public void RechnungSplitten()
         {
             Kasse(new[] { "SHOW-DBOXSPLITT" }.Concat(Rechnung).ToArray());
-            Zeige();
             Konsole("row 1001 lstSplitt 1 0");
             Konsole("tap 1001 btn2");
             Konsole("row 1001 lstSplitt 1 4");
             Konsole("row 1001 lstSplitt 0 4");
             Konsole("tap 1001 btnZoom");
-            Zeige();
             Konsole("tap 1001 btnSpUm");
             Assert.Equal(new[] { "SPLITTUM", "101|0001", "103|0002" }, Antwort());
             Kasse(new[] { "SHOW-DBOXSPLITT" }.Concat(Rechnung).ToArray());
-            Zeige();
             Konsole("tap 1001 btnSpRe");
             Assert.Equal(new[] { "SPLITTRE", "101|0002", "102|0002", "103|0003" }, Antwort());
             Kasse(new[] { "SHOW-DBOXSPLITTMB" }.Concat(Rechnung).ToArray());
-            Zeige();
             Konsole("row 1001 lstSplitt 0 4");
             Konsole("tap 1001 btnMA");
             Assert.Equal(new[] { "UEBERNEHMEN", "101|0001" }, Antwort());
         }
-            [Fact]
+
+        [Fact]
         public void Anzahlung()
         {
             Kasse("SHOW-DBOXANZAHLUNG", "1|BAR|+|5000");
@@ -273,7 +270,6 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnUebersicht");
             Assert.Equal(new[] { "ZADISP" }, Antwort());
             Kasse("SHOW-DBOXZADISP");
-            Zeige();
             Konsole("row 1001 lstZa 1");
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "OK", "02|" }, Antwort());
@@ -283,7 +279,8 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnBack");
             Assert.Equal(new[] { "C" }, Antwort());
         }
-            private static readonly string[] Beilagen =
+
+        private static readonly string[] Beilagen =
         {
             "SHOW-DBOXBEILAGENGRUPPE",
             "501|Pommes|0|Beilagen||1|2|01|7",
@@ -295,21 +292,19 @@ namespace KassePelrivexOrdermanSol.Tests
         public void BeilagenGruppe()
         {
             Kasse(Beilagen);
-            Zeige();
             Konsole("row 1001 lstBeil 0 2");
             Konsole("row 1001 lstBeil 2 2");
             Konsole("row 1001 lstBeil 1 2");
             Konsole("row 1001 lstBeil 0 1");
-            Zeige();
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "OK", "00000|501|", "00000|502|", "00001|503|" }, Antwort());
             Kasse(Beilagen);
-            Zeige();
             Konsole("row 1001 lstBeil 1 2");
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "OK", "00000|501|", "00001|502|", "00000|503|" }, Antwort());
         }
-            [Fact]
+
+        [Fact]
         public void MengeBeilage()
         {
             Kasse("SHOW-DBOXMENGEBEILAGE", "+|3|Pommes|300");
@@ -325,6 +320,24 @@ namespace KassePelrivexOrdermanSol.Tests
             Kasse("SHOW-DBOXMENGEBEILAGE", "+|1|Reis|250");
             Konsole("text 1001 txtMenge -1");
             Konsole("tap 1001 btnOK");
+            Konsole("tap 1001 btnCancel");
+            Assert.Equal(new[] { "C" }, Antwort());
+        }
+
+        [Fact]
+        public void PreisUndArtikeltext()
+        {
+            Kasse("SHOW-DBOXPREIS");
+            Kasse("SHOW-DBOXPREIS");
+            Assert.DoesNotContain("popup over frmPreisText2", Bildschirm());
+            Konsole("text 1001 txtPreis 12.5");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "0001250|" }, Antwort());
+            Kasse("SHOW-DBOXARTEXT");
+            Konsole("text 1001 txtText Schnitzel gross ");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "Schnitzel gross|" }, Antwort());
+            Kasse("SHOW-DBOXARTEXT");
             Konsole("tap 1001 btnCancel");
             Assert.Equal(new[] { "C" }, Antwort());
         }
