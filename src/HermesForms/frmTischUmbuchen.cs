@@ -118,8 +118,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         private void frmTischUmbuchen_PostbackComplete(object sender, EventArgs e)
         {
-            // Guards against a second evaluation; each rejection path below returns without
-            // clearing it, only Shown resets it.
+            // Guards against a second evaluation; each rejection path below clears it again so
+            // that the corrected entry is evaluated.
             if (_isInAction) return;
             _isInAction = true;
 
@@ -144,6 +144,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         MessageBox.Show(_device, "Sie müssen einen korrekten Wert eingeben!");
                         this.txtEingabe.Text = "0";
                         this.txtEingabe.SetFocus();
+                        _isInAction = false;
                         return;
 
                     }
@@ -175,6 +176,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                             MessageBox.Show(_device, "Sie müssen eine korrekte Belegnummer eingeben!");
                             this.txtEingabe.Text = "0";
                             this.txtEingabe.SetFocus();
+                            _isInAction = false;
                             return;
                         }
                     }
@@ -206,6 +208,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         else
                         {
                             MessageBox.Show(_device, "Sie müssen eine korrekte Tischnummer eingeben!");
+                            _isInAction = false;
                             return;
                         }
                     }
