@@ -24,16 +24,19 @@ namespace KassePelrivexOrdermanSol.HermesForms
         {
             _ws = workstation;
             _omdaten=omdaten;
+            this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
         }
 
-        protected override void OnLoad()
+        /// <summary>
+        /// The form is kept and shown again for the next info, so the lines are set on every show.
+        /// </summary>
+        protected override void OnShown()
         {
             // The labels are cleared so that neither keeps old text when Daten has fewer than two
             // fields.
             this.lblInfo1.Text = "";
             this.lblInfo2.Text ="";
 
-            this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
             // SplittData field 0 fills the first line and field 1 the second. Any further fields
             // are ignored.
             string[] work = clsHelpFunc.SplittData(_omdaten.Daten);
