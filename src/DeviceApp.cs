@@ -158,6 +158,7 @@ namespace KassePelrivexOrdermanSol
                 _stornogrund = null;
                 _mengeBeilage = null;
                 _tischnummer = null;
+                _dboxDiv = null;
                 if (_omdaten != null)
                 {
                     // These flags let the price text window and the sort window open again.
