@@ -207,7 +207,6 @@ namespace KassePelrivexOrdermanSol
                     break;
                 case clsInstructions.MBOXOIX:
                     daten.MsgBoxMode = 4;
-                    daten.ShowGutscheinDaten = true;
                     break;
                 case clsInstructions.MBOXYNW:
                 case clsInstructions.MBOXYNI:
@@ -225,6 +224,7 @@ namespace KassePelrivexOrdermanSol
                     KeineZeile(OD);
                     return;
             }
+            daten.ShowGutscheinDaten = _anweisung == clsInstructions.MBOXOIX;
             daten.Daten2 = Zeile(1);
             daten.MSGBoxDaten = Zeile(2);
             OD.App.ShowMessageBoxDelegate(daten);
