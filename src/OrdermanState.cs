@@ -23,6 +23,8 @@ namespace KassePelrivexOrdermanSol
         /// <summary>
         /// The file is read into this device's data, so that a poll without a file does not empty
         /// the list a shown screen still reads; the list goes to the handheld with its instruction.
+        /// It is also the lock around OrdermanFilePCOM's static state, which the poll and the
+        /// handhelds' power events share.
         /// </summary>
         private OrdermanDevice _leser = new OrdermanDevice(0, string.Empty, null);
         private string[] _lines;
@@ -88,9 +90,14 @@ namespace KassePelrivexOrdermanSol
                     new StartScreen(e.Device).ProcessPowerOn(e);
                 }
                 od.OMDaten.HashMenuArtikel = OrdermanFilePCOM.ReadOrdermanArtikelFileMenuCard(ws);
-                if (OrdermanFilePCOM.ReadOrdermanArtikelFile(ws))
+                bool artikelDa;
+                lock (_leser)
                 {
+                    artikelDa = OrdermanFilePCOM.ReadOrdermanArtikelFile(ws);
                     od.OMDaten.OMList = OrdermanFilePCOM.List;
+                }
+                if (artikelDa)
+                {
                     new clsHelpFunc(od).LadeArtikelToOM();
                     app.RunDownloadDaten(od.OMDaten);
                 }
@@ -114,7 +121,10 @@ namespace KassePelrivexOrdermanSol
                 WriteLog.WriteLogFile(new LogFileArgs("PowerInit", "Orderman " + od.Serial + " wieder eingeschaltet, WS" + od.WS, "OrdermanState"));
                 od.PowerOn();
                 od.App.ProcessPowerInit(e);
-                OrdermanFilePCOM.CopyOrdermanSaveFileToOriginal(od.WS);
+                lock (_leser)
+                {
+                    OrdermanFilePCOM.CopyOrdermanSaveFileToOriginal(od.WS);
+                }
             }
             catch (Exception ex)
             {
@@ -150,7 +160,11 @@ namespace KassePelrivexOrdermanSol
                 }
                 try
                 {
-                    string[] lines = OrdermanFilePCOM.ReadOrdermanFile(od.WS, _leser);
+                    string[] lines;
+                    lock (_leser)
+                    {
+                        lines = OrdermanFilePCOM.ReadOrdermanFile(od.WS, _leser);
+                    }
                     string anweisung = lines[0].Trim().ToUpper();
                     if (anweisung == clsInstructions.KEINEDATEI || anweisung == clsInstructions.FILESPERRE)
                     {
