@@ -443,6 +443,7 @@ namespace KassePelrivexOrdermanSol
                     app.PrintBillOnBeltPrinterDelegate(daten);
                     break;
                 case clsInstructions.SHOWDBOXBONIEREN:
+                    daten.OMList = null;
                     app.ShowBonierFensterDelegate(daten);
                     break;
                 case clsInstructions.SHOWDBOXMENGESTORNO:
@@ -504,21 +505,27 @@ namespace KassePelrivexOrdermanSol
                 case clsInstructions.REFRESHTISCH:
                 case clsInstructions.REFRESHTISCHPGUP:
                 case clsInstructions.REFRESHTISCHPGDDN:
+                    app.ShowBonierFensterDelegate(daten);
+                    break;
                 case clsInstructions.REFRESHGANAME:
+                    daten.OMList = null;
                     app.ShowBonierFensterDelegate(daten);
                     break;
                 case clsInstructions.REFRESHSUTISCH:
+                    daten.OMList = null;
                     daten.SuTisch = Zeile(1);
                     app.ShowBonierFensterDelegate(daten);
                     break;
                 case clsInstructions.REFRESHBEDIENER:
                 case clsInstructions.REFRESHKENAME:
                 case clsInstructions.REFRESHNAME:
+                    daten.OMList = null;
                     daten.Bedienername = Zeile(1);
                     app.ShowBonierFensterDelegate(daten);
                     break;
                 case clsInstructions.TISCHUEBERSPRINGEN:
                 case clsInstructions.TISCHUEBERSPRINGEN_ALT:
+                    daten.OMList = null;
                     daten.Tischnummer = Int64.Parse(Zeile(1).Trim());
                     daten.BRefreshTischnummer = true;
                     app.ShowBonierFensterDelegate(daten);

@@ -185,8 +185,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 ZeigeTischnummer();
 
                 // Ein anderer Tisch beginnt ohne gewählten Gang.
-                bool tischGewechselt = _omdaten.Tischnummer != _letzteTischnummer;
-                if (tischGewechselt)
+                if (_omdaten.Tischnummer != _letzteTischnummer)
                 {
                     _letzteTischnummer = _omdaten.Tischnummer;
                     _gangGewaehlt = false;
@@ -194,13 +193,11 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
                 RefreshKarte();
 
-                // OMList trägt nur bei REFRESH-TISCH(-PGUP/-PGDN) Zeilen; die anderen Anweisungen
-                // (SHOW-DBOXBONIEREN, REFRESH-BEDIENER, REFRESH-TINR ...) kommen mit leerer Liste.
-                // Eine leere Liste leert die Positionen daher nur, wenn das Fenster neu geöffnet
-                // wird oder der Tisch gewechselt hat, nicht bei einer Auffrischung desselben
-                // Tisches.
+                // Die Positionen bringt REFRESH-TISCH(-PGUP/-PGDN), auch eine leere Liste; die
+                // Anweisungen ohne Positionen (SHOW-DBOXBONIEREN, REFRESH-BEDIENER, REFRESH-TINR ...)
+                // kommen ohne Liste (null) und lassen sie stehen, außer das Fenster wird neu geöffnet.
                 List<string> zeilen = _omdaten.OMList;
-                if ((zeilen != null && zeilen.Count > 0) || !_isWindowShown || tischGewechselt)
+                if (zeilen != null || !_isWindowShown)
                 {
                     BaueBonliste(zeilen);
                 }

@@ -63,6 +63,13 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "BONIERUNG", "00000|+|0002|0301|00000|    |0" }, Antwort());
 
+            // The till moves to another table: its empty position list clears the old one.
+            Kasse("REFRESH-TINR", "0000000000001300");
+            Kasse("REFRESH-TISCH");
+            bild = Bildschirm();
+            Assert.Contains("lblTisch: Tisch 13", bild);
+            Assert.Contains("lstBon: (empty)", bild);
+
             Konsole("tap 1001 btnTischVerlassen");
             Assert.Equal(new[] { "T-KE" }, Antwort());
         }
