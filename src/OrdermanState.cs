@@ -15,7 +15,8 @@ namespace KassePelrivexOrdermanSol
     {
         private clsReadIni _ini;
         /// <summary>
-        /// Serial number -> OrdermanDevice, in power-on order.
+        /// Serial number -> OrdermanDevice; _reihenfolge holds them in power-on order, the poll's
+        /// order; _hermesGeraete: serial number -> the driver's device.
         /// </summary>
         private Hashtable _geraete = new Hashtable();
         private List<OrdermanDevice> _reihenfolge = new List<OrdermanDevice>();
@@ -89,10 +90,10 @@ namespace KassePelrivexOrdermanSol
                 {
                     new StartScreen(e.Device).ProcessPowerOn(e);
                 }
-                od.OMDaten.HashMenuArtikel = OrdermanFilePCOM.ReadOrdermanArtikelFileMenuCard(ws);
                 bool artikelDa;
                 lock (_leser)
                 {
+                    od.OMDaten.HashMenuArtikel = OrdermanFilePCOM.ReadOrdermanArtikelFileMenuCard(ws);
                     artikelDa = OrdermanFilePCOM.ReadOrdermanArtikelFile(ws);
                     od.OMDaten.OMList = OrdermanFilePCOM.List;
                 }
@@ -223,8 +224,6 @@ namespace KassePelrivexOrdermanSol
                 case clsInstructions.MBOXOI:
                 case clsInstructions.MBOXOQ:
                 case clsInstructions.MBOXOC:
-                    daten.MsgBoxMode = 4;
-                    break;
                 case clsInstructions.MBOXOIX:
                     daten.MsgBoxMode = 4;
                     break;
@@ -464,7 +463,9 @@ namespace KassePelrivexOrdermanSol
             switch (_anweisung)
             {
                 case clsInstructions.TESTORDERMANEXE:
-                    OrdermanFilePCOM.WriteOrdermanFile("OK", OD.WS);
+                    // On the handheld's thread: the write waits until the till has taken the last
+                    // answer, which must not hold up the poll of the other handhelds.
+                    ((IHermesDevice)_hermesGeraete[OD.Serial]).BeginInvoke(new DeviceApp.MyDelegate(delegate { OrdermanFilePCOM.WriteOrdermanFile("OK", OD.WS); }), null);
                     break;
                 case clsInstructions.REFRESHGANAMEZI:
                     app.ShowFunktionenDelegate(liste, MyDispWindow.ZiDisp, daten);

@@ -81,17 +81,24 @@ namespace KassePelrivexOrdermanSol.Tests
         protected string[] Antwort()
         {
             string datei = Path.Combine(Austausch, "om-pc001.txt");
-            for (int i = 0; i < 100 && !File.Exists(datei); i++)
+            for (int i = 0; i < 100; i++)
             {
+                // The program may still be writing the file it has just made.
+                try
+                {
+                    string[] zeilen = File.Exists(datei) ? Lies("om-pc001.txt") : new string[0];
+                    if (zeilen.Length > 0)
+                    {
+                        File.Delete(datei);
+                        return zeilen;
+                    }
+                }
+                catch (IOException)
+                {
+                }
                 Thread.Sleep(50);
             }
-            if (!File.Exists(datei))
-            {
-                return null;
-            }
-            string[] zeilen = Lies("om-pc001.txt");
-            File.Delete(datei);
-            return zeilen;
+            return null;
         }
 
         /// <summary>
