@@ -39,7 +39,6 @@ namespace KassePelrivexOrdermanSol
             clsVariablen._logger = NLog.LogManager.GetLogger("KassePelrivexOrdermanSol");
             clsVariablen.saveLastInst = new Hashtable();
             clsVariablen.saveInstFile = new Hashtable();
-            clsVariablen.hashRecords = new Hashtable();
             clsVariablen.hashRecordsGa = new Hashtable();
             clsVariablen.hashRecordsBD = new Hashtable();
             clsVariablen.hashRecordsSG = new Hashtable();

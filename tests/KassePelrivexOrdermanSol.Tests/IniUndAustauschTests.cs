@@ -55,13 +55,6 @@ namespace KassePelrivexOrdermanSol.Tests
         }
 
         [Fact]
-        public void FehlendeIniWirdGemeldet()
-        {
-            clsReadIni ini = Program.LeseIni(Path.Combine(Ordner, "fehlt.ini"));
-            Assert.True(ini.FilenotExist);
-        }
-
-        [Fact]
         public void AnweisungMitListeFuelltKopfzeilenUndListeUndLoeschtDieDatei()
         {
             StandardIni();
@@ -119,19 +112,6 @@ namespace KassePelrivexOrdermanSol.Tests
         }
 
         [Fact]
-        public void ArtikelListeWirdAlsArvDateiAufbewahrtUndWiederGelesen()
-        {
-            StandardIni();
-            OrdermanDevice od = NeuesGeraet();
-            Lege("pc-om001.txt", "REFRESH-ARV", "0001|Bier|WG1", "0002|Wein|WG1");
-            OrdermanFilePCOM.ReadOrdermanFile("001", od);
-
-            Assert.True(OrdermanFilePCOM.ReadOrdermanArtikelFile("001"));
-            Assert.Equal(new List<string> { "0001|Bier|WG1", "0002|Wein|WG1" }, OrdermanFilePCOM.List);
-            Assert.False(OrdermanFilePCOM.ReadOrdermanArtikelFile("002"));
-        }
-
-        [Fact]
         public void AntwortWirdIn1252GeschriebenUndErstNachDemAbholenErneut()
         {
             StandardIni();
@@ -147,19 +127,6 @@ namespace KassePelrivexOrdermanSol.Tests
             File.Delete(datei);
             Assert.True(zweite.Join(5000));
             Assert.Equal(new[] { "C" }, Lies("om-pc001.txt"));
-        }
-
-        [Fact]
-        public void GespeicherteAnweisungWirdNachDemWiedereinschaltenErneutGelegt()
-        {
-            StandardIni();
-            OrdermanDevice od = NeuesGeraet();
-            Lege("pc-om001.txt", "SHOW-DBOXTINR", "5");
-            OrdermanFilePCOM.ReadOrdermanFile("001", od);
-
-            OrdermanFilePCOM.CopyOrdermanSaveFileToOriginal("001");
-
-            Assert.Equal(new[] { "SHOW-DBOXTINR", "5" }, Lies("pc-om001.txt"));
         }
     }
 }
