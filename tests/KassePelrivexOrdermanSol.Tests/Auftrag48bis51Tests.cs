@@ -175,6 +175,25 @@ namespace KassePelrivexOrdermanSol.Tests
             Assert.DoesNotContain("frmBonieren", Bildschirm());
         }
 
+        /// <summary>
+        /// Nothing in the code sets BonSortierung (a per-handheld setting without a source), so the
+        /// test sets it on the handheld's data; the course articles 9901/9902 come with the list.
+        /// </summary>
+        [Fact]
+        public void GangWirdVorDemArtikelGewaehlt()
+        {
+            Kasse("REFRESH-ARV", "0001|GET|Getränke|0101|Cola 0,3|", "0009|GNG|Gänge|9901|1. Gang|", "0010|GNG|Gänge|9902|2. Gang|");
+            ((OrdermanDevice)((Hashtable)Feld(State, "_geraete"))[1001]).OMDaten.BonSortierung = true;
+            Kasse("SHOW-DBOXBONIEREN");
+            Konsole("row 1001 lstArtikel 0");
+            string bild = Bildschirm();
+            Assert.Contains("frmGang2", bild);
+            Assert.Contains("2. Gang", bild);
+            Konsole("row 1001 lstGang 1");
+            Konsole("tap 1001 btnGangOk");
+            Assert.Equal(new[] { "BONIERUNG", "00000|+|0001|9902|00000|    |0" }, Antwort());
+        }
+
         private static object Feld(object o, string name)
         {
             return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
