@@ -80,8 +80,9 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 _isZaList = true;
                 this.lstZa.Group.Clear();
                 // The list was just cleared, so an old highlight index would point at a row that
-                // no longer exists.
+                // no longer exists, and an old pick is not offered by this list.
                 _oldIndex = -1;
+                _zahlungsartFromList = string.Empty;
                 List<clsZaart> zalist = clsHelpFunc.ReadZaList(_ws);
                 foreach (clsZaart zaart in zalist)
                 {

@@ -136,8 +136,13 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     this.Keyboard489.Visible = false;
                 }
 
-                // A preset of 0 or less leaves that button in its resource state and keeps its
-                // label.
+                // A preset of 0 or less leaves that button as the layout has it: disabled and
+                // without a label, also when the form is shown again.
+                foreach (Button btnRab in new Button[] { btnRab1, btnRab2, btnRab3, btnRab4, btnRab5, btnRab6, btnRab7, btnRab8, btnRab9, btnRab10 })
+                {
+                    btnRab.Enabled = false;
+                    btnRab.Text = string.Empty;
+                }
                 if (int.Parse(sData[1].Trim()) > 0)
                 {
                     btnRab1.Enabled = true;

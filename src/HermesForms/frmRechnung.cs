@@ -314,6 +314,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                                 this.tbMwst.Visible = true;
                                 _mwst = 0;
                                 tbMwst.Text = "ohne MWST";
+                                tbMwst.Checked = false;
                             }
                             else
                             {

@@ -130,6 +130,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
         protected override void OnShown()
         {
             _isInAction = false;
+            _uebergabe = null;
+            _oldIndex = -1;
             // The group is cleared on every show so reasons from an earlier display are not
             // appended twice.
             lstRedisp.Group.Clear();

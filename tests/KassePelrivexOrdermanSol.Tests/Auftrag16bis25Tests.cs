@@ -121,6 +121,10 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("row 1001 lstRedisp 1");
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "OK", "Gast reklamiert|" }, Antwort());
+
+            Kasse("SHOW-DBOXSTORNOGRUND");
+            Konsole("tap 1001 btnOK");
+            Assert.True(KeineAntwort());
         }
 
         [Fact]
@@ -199,6 +203,12 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 tbMwst");
             Konsole("tap 1001 btnOKAZA");
             Assert.Equal(new[] { "ZM3|EC|2|1" }, Antwort());
+
+            Bildschirm();
+            Kasse("SHOW-DBOXRECHNUNG", "ZM1|BA|2|Bar|1");
+            Assert.Contains("tbMwst: [ ] ohne MWST", Bildschirm());
+            Konsole("tap 1001 btnZM1");
+            Assert.Equal(new[] { "ZM1|BA|2|0" }, Antwort());
         }
     }
 }

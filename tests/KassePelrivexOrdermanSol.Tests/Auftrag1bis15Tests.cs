@@ -146,7 +146,9 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "OK", "01250|" }, Antwort());
 
-            Kasse("SHOW-DBOXRABATT", "1|500|1000|1250|0|0|0|0|0|0|0");
+            Bildschirm();
+            Kasse("SHOW-DBOXRABATT", "1|500|0|0|0|0|0|0|0|0|0");
+            Assert.Contains("btnRab3:  (disabled)", Bildschirm());
             Konsole("text 1001 txtRabatt 150");
             Konsole("tap 1001 btnOK");
             Assert.Contains("txtRabatt: 0", Bildschirm());

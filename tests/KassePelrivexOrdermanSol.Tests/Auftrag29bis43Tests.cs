@@ -273,6 +273,12 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("row 1001 lstZa 1");
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "OK", "02|" }, Antwort());
+            Kasse("SHOW-DBOXANZAHLUNG", "1|BAR|+|5000");
+            Konsole("tap 1001 btnUebersicht");
+            Assert.Equal(new[] { "ZADISP" }, Antwort());
+            Kasse("SHOW-DBOXZADISP");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "OK", "|" }, Antwort());
             Kasse("SHOW-DBOXANZAHLUNG", "1|BAR");
             Assert.Equal(new[] { "C" }, Antwort());
             Kasse("SHOW-DBOXANZAHLUNG", "1|BAR|+|5000");
