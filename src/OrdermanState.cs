@@ -124,7 +124,9 @@ namespace KassePelrivexOrdermanSol
                 od.App.ProcessPowerInit(e);
                 lock (_leser)
                 {
-                    OrdermanFilePCOM.CopyOrdermanSaveFileToOriginal(od.WS);
+                    // An instruction the till wrote meanwhile is newer; the next poll reads it.
+                    if (!System.IO.File.Exists(clsVariablen.GetPathMfserver + "pc-om" + od.WS.Trim() + ".txt"))
+                        OrdermanFilePCOM.CopyOrdermanSaveFileToOriginal(od.WS);
                 }
             }
             catch (Exception ex)

@@ -135,6 +135,15 @@ namespace KassePelrivexOrdermanSol.Tests
             Assert.Contains("Wirklich stornieren?", Bildschirm());
             Konsole("tap 1001 btnOk");
             Assert.Equal(new[] { "Y" }, Antwort());
+
+            // A newer instruction the till wrote while the handheld was off is not overwritten.
+            Konsole("off 1001");
+            Kasse("SHOW-DBOXCODE");
+            Konsole("on 1001");
+            State.Abfragen();
+            Konsole("tap 1001 b4");
+            Konsole("tap 1001 bnOK");
+            Assert.Equal(new[] { "4" }, Antwort());
         }
     }
 
