@@ -14,8 +14,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
     /// Artikel aus den heruntergeladenen Record-Sets (HashRecordsKartenSp, HashRecords).
     /// Antworten an die Kasse:
     /// "BONIERUNG" + tipos|vorz|menge4|arnr|tiposHaupt|sparte|flag (direkt, über frmUpdateMenge
-    /// oder über den Gang-Dialog frmGang2) und "T-KE" (Tisch verlassen, auch nach Ablauf des
-    /// Minutentimers). DeviceApp legt das Fenster einmal pro Einschaltung an und ruft danach nur
+    /// oder über den Gang-Dialog frmGang2), "UPDATETI" (neue Menge einer Position über
+    /// frmUpdateMenge) und "T-KE" (Tisch verlassen, auch nach Ablauf des Minutentimers). DeviceApp legt das Fenster einmal pro Einschaltung an und ruft danach nur
     /// noch RefreshMaskeBon / Show auf.
     /// </summary>
     internal class frmBonieren : Form
@@ -118,6 +118,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         private frmUpdateMenge _bonierMengeFenster = null;
         private frmUpdateMenge _stornoMengeFenster = null;
+        private frmUpdateMenge _updateMengeFenster = null;
 
         /// <summary>
         /// Ein Mengen-Dialog (frmUpdateMenge) liegt über der Maske.
@@ -481,11 +482,31 @@ namespace KassePelrivexOrdermanSol.HermesForms
         }
 
         /// <summary>
-        /// Die Positionsliste ist nur Anzeige; eine Berührung zählt für den Minutentimer.
+        /// Tipp auf eine Position: frmUpdateMenge im Änderungsmodus; es antwortet selbst mit
+        /// "UPDATETI" + "+|menge4|tipos|" (tipos = ListPos der Position).
         /// </summary>
         private void lstBon_CellButtonClick(object sender, ListCellButtonClickEventArgs e)
         {
-            vglDateTime = DateTime.Now;
+            try
+            {
+                vglDateTime = DateTime.Now;
+                BonListItem position = e.Item == null ? null : e.Item.Tag as BonListItem;
+                if (_isInAction || position == null)
+                    return;
+                StopMinutenTimer();
+                if (_updateMengeFenster == null)
+                {
+                    _updateMengeFenster = new frmUpdateMenge(_device, _ws, false, false);
+                    _updateMengeFenster.Hidden += new EventHandler(bonierMengeFenster_Hidden);
+                }
+                _updateMengeFenster._uebergabe = "|" + position.ListPos + "|";
+                _mengeFensterOffen = true;
+                _updateMengeFenster.Show();
+            }
+            catch (Exception ex)
+            {
+                WriteLog.WriteLogFile(new LogFileArgs("lstBon_CellButtonClick", ex.Message, "frmBonieren"));
+            }
         }
 
         private void tglMenge_Click(object sender, EventArgs e)

@@ -63,6 +63,20 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "BONIERUNG", "00000|+|0002|0301|00000|    |0" }, Antwort());
 
+            // A tapped position gets a new quantity for its table position; letters and 0 are
+            // refused, cancel sends nothing.
+            Konsole("row 1001 lstBon 0");
+            Konsole("tap 1001 Button198");
+            Konsole("row 1001 lstBon 1");
+            Konsole("text 1001 txtMenge abc");
+            Konsole("tap 1001 btnOK");
+            Konsole("text 1001 txtMenge 0");
+            Konsole("tap 1001 btnOK");
+            Assert.True(KeineAntwort());
+            Konsole("text 1001 txtMenge 3");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "UPDATETI", "+|0003|00002|" }, Antwort());
+
             // The till moves to another table: its empty position list clears the old one.
             Kasse("REFRESH-TINR", "0000000000001300");
             Kasse("REFRESH-TISCH");
