@@ -15,8 +15,9 @@ namespace KassePelrivexOrdermanSol.HermesForms
     /// Antworten an die Kasse:
     /// "BONIERUNG" + tipos|vorz|menge4|arnr|tiposHaupt|sparte|flag (direkt, über frmUpdateMenge
     /// oder über den Gang-Dialog frmGang2), "UPDATETI" (neue Menge einer Position über
-    /// frmUpdateMenge) und "T-KE" (Tisch verlassen, auch nach Ablauf des Minutentimers). DeviceApp legt das Fenster einmal pro Einschaltung an und ruft danach nur
-    /// noch RefreshMaskeBon / Show auf.
+    /// frmUpdateMenge) und "T-KE" (Tisch verlassen, auch nach Ablauf des Minutentimers).
+    /// DeviceApp legt das Fenster einmal pro Einschaltung an und ruft danach nur noch
+    /// RefreshMaskeBon / Show auf.
     /// </summary>
     internal class frmBonieren : Form
     {
