@@ -265,7 +265,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         }
         /// <summary>
         /// The key is cached in device.Tag. On first access it is loaded from
-        /// "MAK&lt;serial&gt;.crp" in the working directory; serial 1234 gives "MAK1234.crp". A
+        /// "MAK&lt;serial&gt;.crp" in the program's folder; serial 1234 gives "MAK1234.crp". A
         /// missing file yields null.
         /// </summary>
         public SecureByteArray MasterKey
@@ -275,7 +275,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 SecureByteArray masterKey = null;
                 if (((device.Tag is SecureByteArray) == false) || ((device.Tag as SecureByteArray) == null))
                 {
-                    string Filename = "MAK" + device.SerialNumber.ToString() + ".crp";
+                    string Filename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MAK" + device.SerialNumber.ToString() + ".crp");
                     if (!File.Exists(Filename))
                         return null;
                     using (FileStream sr = new FileStream(Filename, FileMode.Open))
@@ -297,14 +297,14 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     else return null;
                 }
             }
-            // Overwrites the key file (FileMode.Create), then caches the value in device.Tag even
-            // if writing the file threw.
+            // Overwrites the key file in the program's folder, not the working directory
+            // (FileMode.Create), then caches the value in device.Tag even if writing the file threw.
             set
             {
                 try
                 {
                     SecureByteArray sba_masterSessionKey = value as SecureByteArray;
-                    string Filename = "MAK" + device.SerialNumber.ToString() + ".crp";
+                    string Filename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MAK" + device.SerialNumber.ToString() + ".crp");
                     using (FileStream mdDatei = new FileStream(Filename, FileMode.Create))
                     {
                         byte[] mdByte = new byte[sba_masterSessionKey.Length];

@@ -259,6 +259,8 @@ namespace KassePelrivexOrdermanSol.Tests
         {
             Konsole("off 1001");
             Konsole("on 1001 bt");
+            // The key goes to the program's folder, whatever the working folder is.
+            Environment.CurrentDirectory = Ordner;
             Kasse("INIT");
             Assert.Contains("master secret renewed", Bildschirm());
             Assert.True(File.Exists(Schluesseldatei));
