@@ -41,7 +41,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         /// <summary>
         /// True while a master secret renewal is running, so that KeyExch and the key button cannot
-        /// start a second one. The renewal handler and Shown clear it.
+        /// start a second one. The renewal handler clears it.
         /// </summary>
         public bool refreshingSecKey = false;
 
@@ -91,11 +91,11 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 lblMasterKey.Text = "Security fehlt";
                 lblResult.Text = "Gerät in die Servicestation stellen";
             }
-            btnExKey.Enabled = true;
+            // A renewal still running keeps the key and read buttons off until it has finished.
+            btnExKey.Enabled = !refreshingSecKey;
             btnExKey.Visible = true;
-            btnReadCC.Enabled = true;
+            btnReadCC.Enabled = !refreshingSecKey;
             btnCancel.Enabled = true;
-            refreshingSecKey = false;
             if (this.connectionType == ConnectionType.Com)
             {
                 btnExKey.Enabled = false;
@@ -460,6 +460,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 DisplayResult(this, new DisplayResultEventArgs(lblResult.Text, sb.ToString() + "\n{" + sbStr.ToString() + "}", spurdaten,resultLog));
 
             btnReadCC.Enabled = true;
+            btnCancel.Enabled = true;
             // Over Com the key button stays hidden after every read.
             btnExKey.Enabled = this.connectionType == ConnectionType.Bluetooth;
             btnExKey.Visible = this.connectionType == ConnectionType.Bluetooth;
