@@ -162,16 +162,18 @@ namespace KassePelrivexOrdermanSol.HermesForms
                             {
                                 Hex hex = new Hex(tag.UID);
                                 hexStr = hex.ToStringNFC();
-                                // A UID that cannot be parsed as hex becomes 0 rather than
-                                // failing.
                                 value = Int64.Parse(hex.ToStringNFC(), System.Globalization.NumberStyles.HexNumber);
                             }
-                            catch (Exception) { value = 0; }
+                            // A UID too long for a long cannot be sent as a number; the hex text
+                            // still can.
+                            catch (Exception) { value = _omdaten.ReadNumericNFC ? -1 : 0; }
 
-                            // A negative value, from a UID whose top bit is set, exits without
-                            // writing anything or hiding.
+                            // A value that is not convertible (negative from a UID whose top bit
+                            // is set) ends the read as a failed one: a cancel to the till.
                             if (value < 0)
                             {
+                                OrdermanFilePCOM.WriteOrdermanFile("C", _ws);
+                                Hide();
                                 return;
                             }
                             // Only the first tag is used; the pending read is stopped before the

@@ -141,18 +141,21 @@ namespace KassePelrivexOrdermanSol.HermesForms
                             {
                                 Hex hx = new Hex(t.UID);
                                 serialNo = hx.ToStringNFC();
-                                // A UID that does not parse as hex becomes 0 and is still sent. A
-                                // 16-digit UID with the top bit set parses negative and is dropped
-                                // without a message.
                                 trParsed = long.Parse(hx.ToStringNFC(), System.Globalization.NumberStyles.HexNumber);
                             }
                             catch (Exception)
                             {
-                                trParsed = 0;
+                                // Too long for a long: not convertible as a number; the hex text
+                                // can still be sent.
+                                trParsed = _omdaten.ReadNumericNFC ? -1 : 0;
                             }
 
+                            // A value that is not convertible (negative from a 16-digit UID with
+                            // the top bit set) ends the read as a failed one: the form stays
+                            // usable and the chip button can start a new read.
                             if (trParsed < 0)
                             {
+                                nfcread = false;
                                 return;
                             }
 

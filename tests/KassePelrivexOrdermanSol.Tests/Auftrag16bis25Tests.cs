@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Reflection;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -174,6 +176,14 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("nfc 1001 11223344");
             Assert.Equal(new[] { "C" }, Antwort());
             Assert.True(KeineAntwort());
+
+            // Nothing in the code sets ReadNumericNFC, so the test sets it on the handheld's data.
+            // An 18-digit UID does not fit a long: no chip number 0, the read ends as a cancel.
+            object geraete = State.GetType().GetField("_geraete", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(State);
+            ((OrdermanDevice)((Hashtable)geraete)[1001]).OMDaten.ReadNumericNFC = true;
+            Kasse("SHOW-DBOXREADCHIP");
+            Konsole("nfc 1001 0A1B2C3D4E5F607182");
+            Assert.Equal(new[] { "C" }, Antwort());
         }
 
         [Fact]
