@@ -125,6 +125,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
             _list = list;
             lstRedisp.Group.Clear();
             _redispList = new List<ListItem>();
+            // With an empty list no receipt is selected.
+            _uebergabe = string.Empty;
             foreach (string t in _list)
             {
                 ListItem l = new ListItem(lstRedisp.Group.Definition);
@@ -155,8 +157,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                    }
                    i++;
                 }
-                // _uebergabe is set only when the list is not empty; with an empty list it keeps
-                // its earlier value.
                 _uebergabe = string.Format("{0:D2}", i);
             }
         }
@@ -172,35 +172,33 @@ namespace KassePelrivexOrdermanSol.HermesForms
         private void btnF1_Click(object sender, EventArgs e)
         {
             if (_isInAction) return; //doppeltes Klicken verhindern
-            _isInAction = true;
             if (sender is Button)
             {
                 Button current = sender as Button;
+                string code = string.Empty;
                 switch (current.Tag.ToString())
                 {
                     case "F1":
-                        // The code is appended to the current selection, e.g. "03" becomes
-                        // "03|1|". A second press after a refresh starts again from the selection
-                        // set there.
-                        _uebergabe += "|1|";
+                        // The code follows the selection in the message only, e.g. "03" is sent
+                        // as "03|1|"; the selection itself stays "03" for OK and the next key.
+                        code = "|1|";
                         break;
                     case "F2":
-                        _uebergabe += "|2|";
+                        code = "|2|";
                         break;
                     case "F3":
-                        _uebergabe += "|3|";
+                        code = "|3|";
                         break;
                     case "F4":
-                        _uebergabe += "|4|";
+                        code = "|4|";
                         break;
 
                 }
-                // With no receipt selected, _uebergabe is only the code, e.g. "|1|", so this check
-                // does not stop the write.
+                // With no receipt selected nothing is printed and the buttons stay usable.
                 if (!String.IsNullOrEmpty(_uebergabe))
                 {
                     _isInAction = true;
-                    OrdermanFilePCOM.WriteOrdermanFile("DRUCK", _uebergabe, _ws);
+                    OrdermanFilePCOM.WriteOrdermanFile("DRUCK", _uebergabe + code, _ws);
                 }
             }
         }

@@ -72,6 +72,8 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnUp");
             Assert.Equal(new[] { "DRUCK", "01|2|" }, Antwort());
             Assert.True(KeineAntwort());
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "AENDERN", "01" }, Antwort());
 
             Kasse("REFRESH-DBOXREDISP", "9|100|EUR |100", "10|200|EUR |200");
             Konsole("tap 1001 btnUp");
