@@ -102,7 +102,9 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         void btnOKAZA_Click(object sender, EventArgs e)
         {
-            this.DoPostback();
+            // Until an entry is tapped the tag is still the list's marker, not a payment method.
+            if (_tagUebergabae != "ANDEREZA")
+                this.DoPostback();
         }
 
         void lstForm_CellButtonClick(object sender, HF::ListCellButtonClickEventArgs e)
@@ -203,6 +205,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
         private void FillAndereZaList()
         {
             lstAndereZa.Group.Clear();
+            // The old highlight index belongs to the previous invoice's list.
+            _oldIndexaza = -1;
             foreach (string dataString in newListZM)
             {
                 string[] split = clsHelpFunc.SplittData(dataString);
@@ -327,8 +331,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                             lstForm.Group[_oldIndex].TemplateName = "Default";
                         // split[2] is the form number from the till; the list order is
                         // Formular-1..4 then "kein Ausdruck", so "0" maps to index 4 and "1".."4"
-                        // to index minus one. Any other value highlights index 0, and the
-                        // Int32.Parse that follows then throws, which the catch below only logs.
+                        // to index minus one. Any other value highlights index 0.
                         switch (split[2])
                         {
                             case "0":
@@ -356,9 +359,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                                 _oldIndex = 0;
                                 break;
                         }
-                        // Parsed after the highlight, so an unparsable form number still leaves
-                        // the first entry highlighted while _formular keeps its previous value.
-                        _formular = Int32.Parse(split[2]);
+                        // The form sent is the highlighted entry's, as when it is tapped.
+                        _formular = Int32.Parse(lstForm.Group[_oldIndex].Tag.ToString());
                     }
 
 

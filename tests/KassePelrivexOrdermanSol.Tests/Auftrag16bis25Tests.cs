@@ -219,6 +219,14 @@ namespace KassePelrivexOrdermanSol.Tests
             Bildschirm();
             Kasse("SHOW-DBOXRECHNUNG", "ZM1|BA|2|Bar|1");
             Assert.Contains("tbMwst: [ ] ohne MWST", Bildschirm());
+            // The list of this invoice has only ZURÜCK; OK without a tapped entry sends nothing.
+            Konsole("tap 1001 btnZM2");
+            Konsole("tap 1001 btnOKAZA");
+            Assert.True(KeineAntwort());
+            Konsole("row 1001 lstAndereZa 0");
+            Bildschirm();
+            Konsole("show 1001");
+            Assert.DoesNotContain("btnOKAZA", Bildschirm());
             Konsole("tap 1001 btnZM1");
             Assert.Equal(new[] { "ZM1|BA|2|0" }, Antwort());
         }
