@@ -33,6 +33,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         private int _oldIndex = -1;
         private bool _readBuTxt = false;
         private bool sortbyName = false; //List is sorted by Name or Number 
+        private char _ziDatei = '1'; // '2' or '3' when kazi2.txt or kazi3.txt is shown
         private bool ioErrorKazi = false;
 
         /// <summary>
@@ -58,13 +59,17 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         /// <summary>
         /// This runs after each postback. Each postback flips between the name order and the number
-        /// order and reloads the list from the kazi.txt sets in hashRecordsZi. The kazi2 and kazi3
-        /// caches are not read here.
+        /// order and reloads the list from the cached sets of the room file the show uses. The BU
+        /// list has no sets and stays as read.
         /// </summary>
         private void frmZimmer_PostbackComplete(object sender, EventArgs e)
         {
             try
             {
+                if (_readBuTxt) return;
+                Hashtable sets = _ziDatei == '2' ? clsVariablen.hashRecordsZi2 : _ziDatei == '3' ? clsVariablen.hashRecordsZi3 : clsVariablen.hashRecordsZi;
+                string name = _ziDatei == '2' ? listname2 : _ziDatei == '3' ? listname3 : listname;
+                string nameZ = _ziDatei == '2' ? listnameZ2 : _ziDatei == '3' ? listnameZ3 : listnameZ;
                 if (sortbyName)
                 {
                     sortbyName = false;
@@ -77,22 +82,22 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 }
                 // sortbyName was flipped just above, so this branch shows the order the label now
                 // names. For example, if it was false it becomes true and the name-sorted set
-                // (listname) is appended.
+                // (name) is appended.
                 if (sortbyName)
                 {
                     lstZimmer.Group.Clear();
-                    if (clsVariablen.hashRecordsZi.Contains(listname))
+                    if (sets.Contains(name))
                     {
-                        RecordSet items = (RecordSet)clsVariablen.hashRecordsZi[listname];
+                        RecordSet items = (RecordSet)sets[name];
                         lstZimmer.Group.Append(items);
                     }
                 }
                 else
                 {
                     lstZimmer.Group.Clear();
-                    if (clsVariablen.hashRecordsZi.Contains(listnameZ))
+                    if (sets.Contains(nameZ))
                     {
-                        RecordSet items = (RecordSet)clsVariablen.hashRecordsZi[listnameZ];
+                        RecordSet items = (RecordSet)sets[nameZ];
                         lstZimmer.Group.Append(items);
                     }
                 }
@@ -472,17 +477,20 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
         }
         /// <summary>
-        /// "Left" is the retry choice. Resetting ZiVglDate to the default DateTime makes any
-        /// existing kazi.txt count as newer, so the download runs again instead of returning early.
-        /// The retry always reloads kazi.txt, even when the prompt came from the kazi2 or kazi3
-        /// download.
+        /// "Left" is the retry choice. The failed read has reset the file's date to the default
+        /// DateTime, so the download of the room file the show uses runs again instead of
+        /// returning early.
         /// </summary>
         private void MessageBox_Event(MessageBoxCloseReason reason, object state)
         {
             if (reason == MessageBoxCloseReason.Left)
             {
-                _omdaten.ZiVglDate = new DateTime();
-                DownloadZiListenToSol();
+                if (_ziDatei == '2')
+                    DownloadZi2ListenToSol();
+                else if (_ziDatei == '3')
+                    DownloadZi3ListenToSol();
+                else
+                    DownloadZiListenToSol();
             }
             ioErrorKazi = false;
         }
@@ -521,9 +529,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     if (File.GetLastWriteTime(strFileName) > _omdaten.ZiVglDate)
                     {
                         WriteLog.WriteLogFile("Zimmerdatei " + strFileName + " vorhanden! ");
-                        // The date is stored before the file is read. If the read then fails, the
-                        // next call sees no newer file and returns early, unless the retry resets
-                        // the date.
+                        // The date is stored before the file is read. If the read then fails, it
+                        // is reset, so the retry or the next show reads the file again.
                         _omdaten.ZiVglDate = File.GetLastWriteTime(strFileName);
                     }
                     else
@@ -537,7 +544,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     MessageBox.Show(_device, "Zimmerdatei " + strFileName + " nicht vorhanden!", MessageBoxButtons.OK, null, MessageBox_EventFile);
                 }
                 // The cache is replaced before reading. After a read error and the retry prompt,
-                // hashRecordsZi is left empty, and the lists that append from it show nothing.
+                // hashRecordsZi is left empty until the file is read again.
                 clsVariablen.hashRecordsZi = new Hashtable();
                 progressBarForm = new frmProgress(_device, "Aktualisiere die ZimmerListe", "Gerät NICHT ausschalten!");
                 progressBarForm.Show();
@@ -549,6 +556,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 if (ioErrorKazi)
                 {
                     ioErrorKazi = false;
+                    _omdaten.ZiVglDate = new DateTime();
                     MessageBox.Show(_device, "Zimmer konneten nicht gelesen werden - Wiederholen?", MessageBoxButtons.OKCancelWide, null, MessageBox_Event);
                     return;
                 }
@@ -728,6 +736,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 if (ioErrorKazi)
                 {
                     ioErrorKazi = false;
+                    _omdaten.ZiVglDate2 = new DateTime();
                     MessageBox.Show(_device, "Zimmer konneten nicht gelesen werden - Wiederholen?", MessageBoxButtons.OKCancelWide, null, MessageBox_Event);
                     return;
                 }
@@ -888,6 +897,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 if (ioErrorKazi)
                 {
                     ioErrorKazi = false;
+                    _omdaten.ZiVglDate3 = new DateTime();
                     MessageBox.Show(_device, "Zimmer konneten nicht gelesen werden - Wiederholen?", MessageBoxButtons.OKCancelWide, null, MessageBox_Event);
                     return;
                 }
@@ -1037,6 +1047,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     bool zi3 = false;
                     if (opt[2] == '2') zi2 = true;
                     if (opt[2] == '3') zi3 = true;
+                    _ziDatei = opt[2];
 
                     // Only one of the three room files is downloaded per show. If that file is no
                     // newer than its stored date, the download returns early and the cached sets
@@ -1049,9 +1060,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     else {
                     this.DownloadZiListenToSol(); } }
 
-                    // This sets the label and the flag that PostbackComplete toggles. Which cached
-                    // set is appended just below is chosen by clsVariablen.SortByName, not by this
-                    // flag.
+                    // This sets the label, the flag that PostbackComplete toggles and which cached
+                    // set is appended just below.
                     if (opt[1] == 'N')
                     {
                         sortbyName = true;
@@ -1070,7 +1080,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     {
                         if (zi2)
                         {
-                            if (clsVariablen.SortByName)
+                            if (sortbyName)
                             {
                                 if (clsVariablen.hashRecordsZi2.Contains(listname2))
                                 {
@@ -1090,7 +1100,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         }
                         else
                         {
-                            if (clsVariablen.SortByName)
+                            if (sortbyName)
                             {
                                 if (clsVariablen.hashRecordsZi3.Contains(listname3))
                                 {
@@ -1110,7 +1120,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     }
                     else
                     {
-                        if (clsVariablen.SortByName)
+                        if (sortbyName)
                         {
                             if (clsVariablen.hashRecordsZi.Contains(listname))
                             {

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -49,6 +50,43 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("row 1001 lstZimmer 0");
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "  12.5|0007|" }, Antwort());
+
+            // The changed file is locked: the retry is cancelled, the next show reads it again.
+            string kazi = Path.Combine(Ordner, "om", "kazi.txt");
+            File.SetLastWriteTime(kazi, DateTime.Now.AddMinutes(1));
+            using (new FileStream(kazi, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Kasse("SHOW-DBOXBUDISP", "0Z1");
+                Assert.Contains("Wiederholen?", Bildschirm());
+                Konsole("tap 1001 Cancel");
+                Konsole("tap 1001 btnCancel");
+                Assert.Equal(new[] { "C" }, Antwort());
+            }
+            Kasse("SHOW-DBOXBUDISP", "0Z1");
+            Assert.Contains("lstZimmer[0]: 3 | Zeller", Bildschirm());
+        }
+
+        [Fact]
+        public void ZimmerAusZweiterDatei()
+        {
+            string kazi2 = Path.Combine(Ordner, "om", "kazi2.txt");
+            File.WriteAllLines(kazi2, new[] { "Berg|7|x|x|1", "Auer|30|x|x|2" }, Ansi);
+            Kasse("SHOW-DBOXBUDISP", "0Z2");
+            Konsole("tap 1001 btnRefresh");
+            Assert.Contains("lstZimmer[0]: 30 | Auer", Bildschirm());
+            Konsole("tap 1001 btnCancel");
+            Assert.Equal(new[] { "C" }, Antwort());
+
+            // The changed file is locked; the retry after it is free reads this file again.
+            File.SetLastWriteTime(kazi2, DateTime.Now.AddMinutes(1));
+            using (new FileStream(kazi2, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Kasse("SHOW-DBOXBUDISP", "0Z2");
+            }
+            Konsole("tap 1001 Left");
+            Bildschirm();
+            Konsole("tap 1001 btnRefresh");
+            Assert.Contains("lstZimmer[0]: 30 | Auer", Bildschirm());
         }
 
         [Fact]
