@@ -269,6 +269,11 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 else kl.Enabled = false;
             }
             _SendRetrBudisp = false;
+            // A reshown form takes off the handlers of the last show before this show attaches
+            // the ones its mode needs, so one press or result runs each handler once.
+            btnChip.Click -= new EventHandler(btnChip_Click);
+            btnCancel.Click -= new EventHandler(btnCancel_Click);
+            btnRetrZi.Click -= new EventHandler(btnRetrZi_Click);
 
             if (_omdaten.ShowOrderCardButton && _retr && (Sol.IsNFCReaderAvailable || Sol.OrderCard != null))
             {
@@ -277,17 +282,17 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     _isInAction = false;
                     isCanceld = false;
                     isOrderCardOnDevice = true;
+                    Sol.OrderCard.ResultReceived -= OrderCard_ResultReceived;
                     Sol.OrderCard.ResultReceived += OrderCard_ResultReceived;
 
                     if (Sol.IsNFCReaderAvailable && !clsVariablen.useOrdercard){
 
                         nfc = Sol.DeviceService.NFC;
+                        nfc.ReadUIDFinished -= new NFCReadUIDFinishedEventHandler(nfc_NFCReadUIDFinished);
                         nfc.ReadUIDFinished += new NFCReadUIDFinishedEventHandler(nfc_NFCReadUIDFinished);
                     }
                 }
                 btnChip.Visible = true;
-                // The Click handlers are attached on each show without being removed, so a reshown
-                // form can run a handler more than once per press.
                 btnChip.Click += new EventHandler(btnChip_Click);
             }
             else
@@ -465,9 +470,9 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         }
                         if (_isGaeste)
                         {
-                            // A negative guest count is sent as "-|" followed by the amount padded
-                            // to 5 digits, e.g. -3 becomes "-|00003|". Vouchers always get "+" and
-                            // 4 digits, e.g. 12 becomes "+|0012|".
+                            // A negative count is sent as "-|" followed by the amount padded to 5
+                            // digits (guests) or 4 digits (vouchers), e.g. -3 guests become
+                            // "-|00003|" and 12 vouchers "+|0012|".
                             if (j < 0)
                             {
                                 j *= -1;
@@ -480,7 +485,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         }
                         else
                         {
-                            st = "+|" + string.Format("{0:D4}", j) + "|";
+                            st = (j < 0 ? "-|" : "+|") + string.Format("{0:D4}", Math.Abs(j)) + "|";
                         }
                         OrdermanFilePCOM.WriteOrdermanFile("OK", st, _ws);
                     }
@@ -523,6 +528,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                                     txtEingabe.Text = String.Empty;
                                     txtEingabe.SetFocus();
                                     _isInAction = false;
+                                    _SendRetrBudisp = false;
                                     return;
                                 }
                                 if (_SendRetrBudisp)

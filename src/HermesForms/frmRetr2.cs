@@ -127,6 +127,11 @@ namespace KassePelrivexOrdermanSol.HermesForms
             // This is reset on every show so that a plain OK is not sent as a BUDISP reply left
             // over from an earlier RetrZi press.
             _SendRetrBudisp = false;
+            // The form is reused: the click handlers of the last show are taken off before this
+            // show attaches the ones its mode needs, so one press runs each handler once.
+            btnChip.Click -= new EventHandler(btnChip_Click);
+            btnCancel.Click -= new EventHandler(btnCancel_Click);
+            btnRetrZi.Click -= new EventHandler(btnRetrZi_Click);
             // The chip button is offered only for billing party input, and only when the terminal
             // has an ISO card reader.
             if (_omdaten.IsoCardReader && _retr)
@@ -365,6 +370,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                                 txtEingabe.Text = string.Empty;
                                 txtEingabe.SetFocus();
                                 _isInAction = false;
+                                _SendRetrBudisp = false;
                                 return;
                             }
 

@@ -207,6 +207,14 @@ namespace KassePelrivexOrdermanSol.Tests
             Kasse("REFRESH-RETR", "1|+123");
             Konsole("tap 1001 btnRetrZi");
             Assert.Equal(new[] { "BUDISP|+123  " }, Antwort());
+            // A refused room entry leaves no BUDISP for the corrected plain OK.
+            Kasse("SHOW-DBOXRETRZI", "1|+123");
+            Konsole("text 1001 txtEingabe -5");
+            Konsole("tap 1001 btnRetrZi");
+            Assert.True(KeineAntwort());
+            Konsole("text 1001 txtEingabe 77");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "+77   " }, Antwort());
             Kasse("SHOW-DBOXRETRZI", "");
             Konsole("tap 1001 btnCancel");
             Assert.Equal(new[] { "C" }, Antwort());
