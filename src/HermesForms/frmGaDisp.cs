@@ -126,7 +126,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            if (_isInAction)
+            // Without a tapped guest OK does nothing.
+            if (_isInAction || String.IsNullOrEmpty(gakurz))
                 return;
             _isInAction = true;
             try

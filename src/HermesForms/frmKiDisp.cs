@@ -62,6 +62,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
         protected override void OnShown()
         {
             _isInAction = false;
+            // No account is selected on a new showing, also when the list is empty.
+            _uebergabe = String.Empty;
 
             // Rows are rebuilt on every showing from the list passed in; each entry must split
             // into at least two fields.
@@ -90,9 +92,12 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            // Without a selected account OK only shows a hint and writes nothing.
+            // Without a selected account OK only shows a hint and writes nothing. The guard stops
+            // a second write by a repeated tap before the form hides.
+            if (_isInAction) return;
             if (!String.IsNullOrEmpty(_uebergabe))
             {
+                _isInAction = true;
                 OrdermanFilePCOM.WriteOrdermanFile(_uebergabe, _ws);
                 Hide();
             }

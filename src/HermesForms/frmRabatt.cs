@@ -85,9 +85,9 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             else
             {
-                // Example: 12.5 gives 1250, written as "01250". At 100 this gives 10000, which
-                // still fits D5.
-                int prozent = (int)Math.Round(Double.Parse(txtRabatt.Text) * 100, 2);
+                // Example: 12.5 gives 1250, written as "01250", and 12.345 gives 1235. At 100 this
+                // gives 10000, which still fits D5.
+                int prozent = (int)Math.Round(betrag * 100, MidpointRounding.AwayFromZero);
 
                 OrdermanFilePCOM.WriteOrdermanFile("OK", String.Format("{0:D5}",prozent)  + "|", this._ws);
                 Hide();

@@ -108,6 +108,11 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("row 1001 lstRedisp 0");
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "5000" }, Antwort());
+
+            // Without accounts nothing is picked: OK only shows the hint.
+            Kasse("SHOW-KIDISP");
+            Konsole("tap 1001 btnOK");
+            Assert.True(KeineAntwort());
         }
 
         [Fact]
