@@ -298,7 +298,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 }
             }
             // Overwrites the key file in the program's folder, not the working directory
-            // (FileMode.Create), then caches the value in device.Tag even if writing the file threw.
+            // (FileMode.Create), then caches the value in device.Tag even if writing the file
+            // threw.
             set
             {
                 try
