@@ -246,8 +246,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         }
     
         /// <summary>
-        /// Only labels one to five are cleared; labels six to eight keep their previous text unless
-        /// the reload writes new text to them.
+        /// All eight labels are cleared, so no line of the previous message stays under the new one.
         /// </summary>
         public void SetTextOnMessageBox()
         {
@@ -256,6 +255,9 @@ namespace KassePelrivexOrdermanSol.HermesForms
             lblMessage3.Text = string.Empty;
             lblMessage4.Text = string.Empty;
             lblMessage5.Text = string.Empty;
+            lblMessage6.Text = string.Empty;
+            lblMessage7.Text = string.Empty;
+            lblMessage8.Text = string.Empty;
             _isDivBox = true;
             this.OnLoad();
         }
@@ -282,8 +284,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         }
 
         /// <summary>
-        /// In mode 4 the OK button writes "N", whereas MessageCallBack writes "OK" for an Ok
-        /// result; the till reads whichever code reached the file.
+        /// In mode 4 the OK button writes "OK", as MessageCallBack does for an Ok result.
         /// </summary>
         private void btnOk_Click(object sender, EventArgs e)
         {
@@ -299,7 +300,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             if (_omdaten.MsgBoxMode == 4)
             {
-                OrdermanFilePCOM.WriteOrdermanFile("N", _ws);
+                OrdermanFilePCOM.WriteOrdermanFile("OK", _ws);
             }
             this.Destroy();
         }

@@ -209,6 +209,9 @@ namespace KassePelrivexOrdermanSol.HermesForms
             lblMessage3.Text = string.Empty;
             lblMessage4.Text = string.Empty;
             lblMessage5.Text = string.Empty;
+            lblMessage6.Text = string.Empty;
+            lblMessage7.Text = string.Empty;
+            lblMessage8.Text = string.Empty;
             _isDivBox = true;
             OnLoad();
         }
@@ -240,8 +243,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
             if (_isInAction) return;
             _isInAction = true;
 
-            // Retry replies "R" and yes replies "Y". As with cancel, the form is destroyed after
-            // any press.
+            // Retry replies "R", yes replies "Y" and OK replies "OK". As with cancel, the form is
+            // destroyed after any press.
             if (_omdaten.MsgBoxMode == 12)
             {
                 OrdermanFilePCOM.WriteOrdermanFile("R", _ws);
@@ -252,7 +255,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             if (_omdaten.MsgBoxMode == 4)
             {
-                OrdermanFilePCOM.WriteOrdermanFile("N", _ws);
+                OrdermanFilePCOM.WriteOrdermanFile("OK", _ws);
             }
             this.Destroy();
 

@@ -24,7 +24,7 @@ namespace KassePelrivexOrdermanSol.Tests
             Assert.Contains("lblMessage2: bitte das Papier", bild);
             Assert.DoesNotContain("btnCancel", bild);
             Konsole("tap 1001 btnOk");
-            Assert.Equal(new[] { "N" }, Antwort());
+            Assert.Equal(new[] { "OK" }, Antwort());
         }
 
         [Fact]
@@ -61,7 +61,7 @@ namespace KassePelrivexOrdermanSol.Tests
             Assert.Contains("lblMessage3: Rest 20,00", bild);
             Assert.Contains("lblMessage5: Hotel Post", bild);
             Konsole("tap 1001 btnOk");
-            Assert.Equal(new[] { "N" }, Antwort());
+            Assert.Equal(new[] { "OK" }, Antwort());
         }
 
         [Fact]
@@ -69,7 +69,7 @@ namespace KassePelrivexOrdermanSol.Tests
         {
             Kasse("MBOX-O-I-X", "Gutschein 4711|Wert 50,00", "Gutschein");
             Konsole("tap 1001 btnOk");
-            Assert.Equal(new[] { "N" }, Antwort());
+            Assert.Equal(new[] { "OK" }, Antwort());
 
             Kasse("MBOX-YN-Q", "Soll der Tisch wirklich ganz storniert werden", "Frage");
             Assert.Contains("lblMessage2: wirklich ganz storniert", Bildschirm());
