@@ -278,12 +278,20 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         }
                         catch (Exception)
                         {
-                            _n = 0;
+                            // Too long for a long: not convertible in numeric mode; hex mode
+                            // still sends the hex text.
+                            _n = _omdaten.ReadNumericNFC ? -1 : 0;
                         }
                         // Negative values come from UIDs with the top bit set in 16 hex digits;
-                        // the read then ends without writing, the dialog stays open and the
-                        // buttons stay disabled.
-                        if (_n < 0) return; //NFC Transponder nicht ins Long convertierbar kann nicht ausgewertet werden
+                        // nothing is written and the read ends like a failed one, so the
+                        // buttons come back for a retry.
+                        if (_n < 0) //NFC Transponder nicht ins Long convertierbar kann nicht ausgewertet werden
+                        {
+                            nfcread = false;
+                            error = true;
+                            text = "NFC tag cannot be evaluated!";
+                            break;
+                        }
 
                         this.nfc.CancelReadUID();
 
@@ -298,6 +306,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         #endregion
                         break;
                     }
+                    if (error) break;
 
                     // With no tags newVal stays empty and an empty value is written.
                     OrdermanFilePCOM.WriteOrdermanFile("CHIP", newVal, _ws);
@@ -320,6 +329,20 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
         }
         #endregion        
+
+        /// <summary>
+        /// Detaches the reader handlers, so the device no longer keeps the closed dialog.
+        /// </summary>
+        protected override void OnDestroying()
+        {
+            if (isOrderCardOnDevice)
+            {
+                Sol.OrderCard.ResultReceived -= new EventHandler<global::ORDERMAN.OmanDRV.Hermes.Ordercard.ResultEventArgs>(OrderCard_ResultReceived);
+                if (nfc != null)
+                    nfc.ReadUIDFinished -= new global::ORDERMAN.OmanDRV.Hermes.DeviceService.NFCReadUIDFinishedEventHandler(nfc_NFCReadUIDFinished);
+            }
+            base.OnDestroying();
+        }
         
         protected override string GetResourceFormName()
         {

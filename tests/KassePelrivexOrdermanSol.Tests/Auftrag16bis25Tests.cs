@@ -139,12 +139,25 @@ namespace KassePelrivexOrdermanSol.Tests
             Kasse("SHOW-DBOX4BUTTONS", "Bar", "Karte", "CHIP", "");
             Assert.DoesNotContain("btn4", Bildschirm());
             Konsole("tap 1001 btn3");
+            // A UID with the top bit set can't be evaluated: no answer, the chip can be read again.
+            Konsole("nfc 1001 F0A1B2C3D4E5F607");
+            Assert.True(KeineAntwort());
+            Konsole("tap 1001 Ok");
+            Konsole("tap 1001 btn3");
             Konsole("nfc 1001 0A1B2C3D");
             Assert.Equal(new[] { "CHIP", "0A1B2C3D       |" }, Antwort());
 
             Kasse("SHOW-DBOX5BUTTONS", "A", "B", "C", "D", "E");
             Konsole("tap 1001 btn5");
             Assert.Equal(new[] { "BUTTON5" }, Antwort());
+
+            Kasse("SHOW-DBOX5BUTTONS", "A", "B", "C", "CHIP", "E");
+            Konsole("tap 1001 btn4");
+            Konsole("nfc 1001 F0A1B2C3D4E5F607");
+            Assert.True(KeineAntwort());
+            Konsole("tap 1001 Ok");
+            Konsole("tap 1001 btn1");
+            Assert.Equal(new[] { "BUTTON1" }, Antwort());
         }
 
         [Fact]
