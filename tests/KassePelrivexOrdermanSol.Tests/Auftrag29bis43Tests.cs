@@ -93,6 +93,12 @@ namespace KassePelrivexOrdermanSol.Tests
             Kasse("SHOW-DBOXBDDISP");
             Konsole("tap 1001 btnBDOk");
             Assert.Equal(new[] { "C" }, Antwort());
+            // After a pick of row 1 the list shrinks to one row; its pick is stored.
+            Kasse("REFRESH-BD", "7|Anna");
+            Kasse("SHOW-DBOXBDDISP");
+            Konsole("row 1001 lstBD 0");
+            Konsole("tap 1001 btnBDOk");
+            Assert.Equal(new[] { "OK", "7|" }, Antwort());
         }
 
         /// <summary>SHOW-DBOXZLG: rest 25.50, preset 10.00, tenders Bar 10.00 and Karte 2x 5.50.</summary>
