@@ -47,8 +47,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
         }
 
         /// <summary>
-        /// Overwrites the file with the checksum as decimal text and a newline. Any exception is
-        /// caught and dropped, so the caller cannot tell whether the file was written.
+        /// Overwrites the file with the checksum as decimal text and a newline. A failed write is
+        /// logged.
         /// </summary>
         private void SaveChkSum(string filename, int reschk)
         {
@@ -61,6 +61,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             catch (System.Exception excep)
             {
+                WriteLog.WriteLogFile(new LogFileArgs("SaveChkSum", excep.Message, "PowerOn"));
             }
         }
 

@@ -25,6 +25,10 @@ namespace KassePelrivexOrdermanSol.HermesForms
         private ORDERMAN.OmanDRV.Hermes.Forms.Label Label624;
         private ORDERMAN.OmanDRV.Hermes.Forms.Label lblName;
         bool _isInAction = false;
+        /// <summary>
+        /// Guards _isInAction, which the timer thread and the device's thread both check and set.
+        /// </summary>
+        private readonly object _actionLock = new object();
         ORDERMAN.OmanDRV.Hermes.IHermesDevice _device=null;
         private OrdermanDaten _omdaten = null;
         /// <summary>
@@ -75,8 +79,11 @@ namespace KassePelrivexOrdermanSol.HermesForms
             {
                 // The check sits after the time test so a normal choice made first wins and no
                 // second write occurs.
-                if (_isInAction) return;
-                _isInAction = true;
+                lock (_actionLock)
+                {
+                    if (_isInAction) return;
+                    _isInAction = true;
+                }
 
                 OrdermanFilePCOM.WriteOrdermanFile("C", _ws);
                 Hide();
@@ -85,8 +92,11 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         void frmDboxChef_PostbackComplete(object sender, EventArgs e)
         {
-            if (_isInAction) return;
-            _isInAction = true;
+            lock (_actionLock)
+            {
+                if (_isInAction) return;
+                _isInAction = true;
+            }
 
             // Example: input "7" is written as "0007|".
             OrdermanFilePCOM.WriteOrdermanFile("OK", GetBedienerFormated4Digits(txtKurz.Text) + "|", _ws);
@@ -95,8 +105,11 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         void btnUebersicht_Click(object sender, EventArgs e)
         {
-            if (_isInAction) return;
-            _isInAction = true;
+            lock (_actionLock)
+            {
+                if (_isInAction) return;
+                _isInAction = true;
+            }
 
             OrdermanFilePCOM.WriteOrdermanFile("K-KEDISP", _ws);
             Hide();
@@ -104,8 +117,11 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         void btnCancel_Click(object sender, EventArgs e)
         {
-            if (_isInAction) return;
-            _isInAction = true;
+            lock (_actionLock)
+            {
+                if (_isInAction) return;
+                _isInAction = true;
+            }
 
             OrdermanFilePCOM.WriteOrdermanFile("C",_ws);
             Hide();
