@@ -522,7 +522,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 }
                 else
                 {
-                    index = int.Parse(_eingabe);
+                    // A full move hands a minus quantity such as "-2"; it moves by its size.
+                    index = Math.Abs(int.Parse(_eingabe));
                 }
                 // CellIndex 0 pulls quantity back from the right to the left; CellIndex 4 pushes
                 // it from the left to the right. Both branches return early when the source side
@@ -615,7 +616,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
                     pos = 3;
                     int index = 0;
-                    int menge = int.Parse(e.Item.Cells[0].Value.ToString());
+                    // A minus position counts by its size, as the keypad amount has no sign.
+                    int menge = Math.Abs(int.Parse(e.Item.Cells[0].Value.ToString()));
                     if (string.IsNullOrEmpty(_eingabe))
                     {
                         index = 0;
@@ -676,7 +678,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 {
                     // On the reverse path the right cell may be empty, and int.Parse then throws.
                     // The catch only logs, with the last reached pos, so the click has no effect.
-                    int menge = int.Parse(e.Item.Cells[4].Value.ToString());
+                    int menge = Math.Abs(int.Parse(e.Item.Cells[4].Value.ToString()));
                     int index = 0;
                     pos = 12;
                     if (string.IsNullOrEmpty(_eingabe))

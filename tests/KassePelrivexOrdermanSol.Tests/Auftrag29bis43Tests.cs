@@ -250,6 +250,14 @@ namespace KassePelrivexOrdermanSol.Tests
             Kasse(new[] { "SHOW-DBOXSPLITT" }.Concat(Rechnung).ToArray());
             Konsole("tap 1001 btnSpRe");
             Assert.Equal(new[] { "SPLITTRE", "101|0002", "102|0002", "103|0003" }, Antwort());
+            // Minus main articles: one of two units moves and its side dish stays; a single unit
+            // takes its side dish along whole.
+            Kasse("SHOW-DBOXSPLITT", "101|-|2|4711|Schnitzel|1250|0|0|0|0|1", "102|-|2|900|Pommes|300|0|0|0|0|2",
+                "103|-|1|4711|Schnitzel|1250|0|0|0|0|1", "104|-|2|900|Pommes|300|0|0|0|0|2");
+            Konsole("row 1001 lstSplitt 0 4");
+            Konsole("row 1001 lstSplitt 1 4");
+            Konsole("tap 1001 btnSpUm");
+            Assert.Equal(new[] { "SPLITTUM", "101|0001", "103|0001", "104|0002" }, Antwort());
             Kasse(new[] { "SHOW-DBOXSPLITTMB" }.Concat(Rechnung).ToArray());
             Konsole("row 1001 lstSplitt 0 4");
             Konsole("tap 1001 btnMA");
