@@ -259,8 +259,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
             if (_karte)
             {
-				// The short name from the settings is mapped to a card key, and the first
-				// hashKarteList key containing that value becomes the active card.
+				// The short name from the settings is mapped to a card key, and the
+				// hashKarteList key equal to that value becomes the active card.
 				if (!string.IsNullOrEmpty(_omdaten.KarteLautEinstellungen))
 				{
 					if (clsVariablen.hashKarteKurzBez.Contains(_omdaten.KarteLautEinstellungen))
@@ -268,7 +268,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
 						string hashkarte = clsVariablen.hashKarteKurzBez[_omdaten.KarteLautEinstellungen].ToString();
 						foreach (DictionaryEntry entry in clsVariablen.hashKarteList)
 						{
-							if (entry.Key.ToString().Contains(hashkarte))
+							if (entry.Key.ToString() == hashkarte)
 							{
 								_omdaten.HashTabKarte = (Hashtable)entry.Value;
 								_omdaten.Kartennamen = entry.Key.ToString();
@@ -356,17 +356,17 @@ namespace KassePelrivexOrdermanSol.HermesForms
             btnKarte.Text = "Karte: " + _lstKarten[lstCount].Substring(2);
             foreach (DictionaryEntry entry in clsVariablen.hashKarteList)
             {
-                if (entry.Key.ToString().Contains(_lstKarten[lstCount]))
+                if (entry.Key.ToString() == _lstKarten[lstCount])
                 {
                     _omdaten.HashTabKarte = (Hashtable)entry.Value;
                     _omdaten.Kartennamen = entry.Key.ToString();
                     _omdaten.KarteChanged = true;
 
-                    // The short name is taken from the last hashKarteKurzBez entry whose value
-                    // contains the chosen card name.
+                    // The short name is taken from the hashKarteKurzBez entry whose value is
+                    // the chosen card name.
                     foreach (DictionaryEntry bez in clsVariablen.hashKarteKurzBez)
                     {
-                        if (bez.Value.ToString().Contains(_omdaten.Kartennamen))
+                        if (bez.Value.ToString() == _omdaten.Kartennamen)
                         {
                             karteKurzBez = bez.Key.ToString();
                         }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -209,6 +210,25 @@ namespace KassePelrivexOrdermanSol.Tests
             Assert.Contains("tbMwst: [ ] ohne MWST", Bildschirm());
             Konsole("tap 1001 btnZM1");
             Assert.Equal(new[] { "ZM1|BA|2|0" }, Antwort());
+        }
+    }
+
+    public class Auftrag16KartenTests : Kassenlauf
+    {
+        // Eleven cards: card 1's name "1#Karte1" is part of card 11's "11#Karte11".
+        public Auftrag16KartenTests()
+            : base(string.Concat(Enumerable.Range(1, 11).Select(i => "B-KARTE=T" + i + "|Karte" + i + "\r\nB-TAB1=Trinken|GET\r\nB-ENDE-KARTE\r\n")))
+        {
+        }
+
+        [Fact]
+        public void KartenwechselRundumZurErstenKarte()
+        {
+            Kasse("SHOW-DBOXTISCHFUNKTIONEN", "AR|Artikel", "KARTE");
+            for (int i = 0; i < 11; i++)
+                Konsole("tap 1001 btnKarte");
+            Konsole("tap 1001 btnArtikel");
+            Assert.Equal(new[] { "T-AR", "T1" }, Antwort());
         }
     }
 }
