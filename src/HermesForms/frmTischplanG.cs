@@ -378,19 +378,24 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         try
                         {
                             Hex uidhex = new Hex(aTag.UID);
-                            // If the UID cannot be parsed, it is sent as 0 instead of aborting. A
-                            // negative value, which a 16-digit hex UID with its top bit set
-                            // produces, ends the handler without re-enabling the form.
+                            // A UID that does not parse (too long) or gives a negative value (16
+                            // hex digits with the top bit set) cannot be evaluated.
                             b = long.Parse(uidhex.ToStringNFC(), System.Globalization.NumberStyles.HexNumber);
                         }
                         catch (Exception)
                         {
-                            b = 0;
+                            b = -1;
                         }
 
                         if (b < 0)
                         {
-                            return;
+                            // Nothing is sent; the read ends like a failed one and the form is
+                            // usable again.
+                            this.nfc.CancelReadUID();
+                            nfcread = false;
+                            isMessage = true;
+                            vglMsg = "Keine gültige Karte";
+                            break;
                         }
 
                         // Only the first tag counts. The reader is cancelled and the loop is left
@@ -404,6 +409,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         this._omdaten.Tischnummer = 0;
                         break;
                     }
+                    if (isMessage) break;
 
                     RWResult = uidResult2;
 
@@ -470,12 +476,12 @@ namespace KassePelrivexOrdermanSol.HermesForms
             {
                 if (!string.IsNullOrEmpty(this.txtTischnummer.Text))
                 {
-                    // After a number containing "-" the field is cleared, but parsing still goes
-                    // on with the original text.
+                    // A number containing "-" is refused and the field is cleared.
                     if (this.txtTischnummer.Text.Contains("-"))
                     {
                         MessageBox.Show(_device, "Keine korrekte Tischnummer");
                         this.txtTischnummer.Text = string.Empty;
+                        return;
                     }
 
                     string err = clsHelpFunc.CheckSchweiz(this.txtTischnummer.Text);
@@ -483,8 +489,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     double d = 0;
 
                     // A number is only accepted if the text returned by CheckSchweiz parses as a
-                    // number. It is then padded to 16 digits, and that same string must also parse
-                    // as Int64. A decimal form fails here and is handled by the catch below.
+                    // number. It is then sent as 16 digits in hundredths, which also parse as
+                    // Int64 for the current table; "3.5" gives 0000000000000350.
                     if (double.TryParse(err, out d))
                     {
                         err = clsHelpFunc.ConvStringToString16Stellen(err);
@@ -857,9 +863,9 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         this.tischnummer = vglTnr;
 
                         OrdermanFilePCOM.WriteOrdermanFile(this.tischnummer, _ws);
-                        // The table number goes to the till as 16 digits, and the same string is
-                        // kept as the current table. A sub-table tag such as "12.05" does not
-                        // parse as Int64, so the catch logs the waiter out.
+                        // The table number goes to the till as 16 digits in hundredths, and the
+                        // same string is kept as the current table; a sub-table tag such as
+                        // "12.05" gives 0000000000001205.
                         this._omdaten.Tischnummer = Int64.Parse(this.tischnummer);
                         this.Hide();
                     }
