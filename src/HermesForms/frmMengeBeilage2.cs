@@ -97,6 +97,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         private void SetFocus()
         {
+            _isInAction = false;
             this.txtMenge.Text = "0";
             txtMenge.SetFocus();
         }
@@ -149,8 +150,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
                     if (txtMenge.Text.Contains("-"))
                     {
-                        this.txtMenge.Text = "0";
-                        txtMenge.SetFocus();
+                        SetFocus();
                     }
 
                     else
@@ -170,6 +170,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         }
                     }
                 }
+                else
+                    SetFocus();
 
             }
             catch (Exception)
