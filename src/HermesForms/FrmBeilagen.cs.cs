@@ -215,6 +215,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
 	        catch (Exception ex)
 	        {
 		        clsVariablen._logger.ErrorException("FillBeilagenListe", ex);
+		        // A list that cannot be built is cancelled at once, so the till gets a C.
+		        btnCancel_Click(this, EventArgs.Empty);
 	        }
 	        base.OnShown();
         }
