@@ -265,8 +265,9 @@ namespace KassePelrivexOrdermanSol.HermesForms
         }
         /// <summary>
         /// The key is cached in device.Tag. On first access it is loaded from
-        /// "MAK&lt;serial&gt;.crp" in the program's folder; serial 1234 gives "MAK1234.crp". A
-        /// missing file yields null.
+        /// "MAK&lt;serial&gt;.crp" in the working directory; serial 1234 gives "MAK1234.crp". A
+        /// missing file yields null. The file holds the key protected for the current user; a file
+        /// written before that holds the key bytes as they are.
         /// </summary>
         public SecureByteArray MasterKey
         {
@@ -275,7 +276,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 SecureByteArray masterKey = null;
                 if (((device.Tag is SecureByteArray) == false) || ((device.Tag as SecureByteArray) == null))
                 {
-                    string Filename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MAK" + device.SerialNumber.ToString() + ".crp");
+                    string Filename = "MAK" + device.SerialNumber.ToString() + ".crp";
                     if (!File.Exists(Filename))
                         return null;
                     using (FileStream sr = new FileStream(Filename, FileMode.Open))
@@ -283,8 +284,15 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         byte[] BA_MasterSessionKey = null;
                         BinaryReader br = new BinaryReader(sr);
                         long numBytes = new FileInfo(Filename).Length;
-                        // The whole file is taken as the key bytes.
+                        // The whole file is taken as the protected key bytes.
                         BA_MasterSessionKey = br.ReadBytes((int)numBytes);
+                        try
+                        {
+                            BA_MasterSessionKey = ProtectedData.Unprotect(BA_MasterSessionKey, null, DataProtectionScope.CurrentUser);
+                        }
+                        catch (CryptographicException)
+                        {
+                        }
                         SecureByteArray sba_MasterSessionKey = new SecureByteArray(BA_MasterSessionKey);
                         device.Tag = sba_MasterSessionKey;
                     }
@@ -297,15 +305,15 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     else return null;
                 }
             }
-            // Overwrites the key file in the program's folder, not the working directory
-            // (FileMode.Create), then caches the value in device.Tag even if writing the file
-            // threw.
+            // Overwrites the key file (FileMode.Create) with the key protected for the current
+            // user, so the file does not show it to others; then caches the value in device.Tag
+            // even if writing the file threw.
             set
             {
                 try
                 {
                     SecureByteArray sba_masterSessionKey = value as SecureByteArray;
-                    string Filename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MAK" + device.SerialNumber.ToString() + ".crp");
+                    string Filename = "MAK" + device.SerialNumber.ToString() + ".crp";
                     using (FileStream mdDatei = new FileStream(Filename, FileMode.Create))
                     {
                         byte[] mdByte = new byte[sba_masterSessionKey.Length];
@@ -313,6 +321,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         {
                             mdByte[i] = sba_masterSessionKey[i];
                         }
+                        mdByte = ProtectedData.Protect(mdByte, null, DataProtectionScope.CurrentUser);
 
                         mdDatei.Write(mdByte, 0, mdByte.Length);
                         mdDatei.Close();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -259,11 +260,10 @@ namespace KassePelrivexOrdermanSol.Tests
         {
             Konsole("off 1001");
             Konsole("on 1001 bt");
-            // The key goes to the program's folder, whatever the working folder is.
-            Environment.CurrentDirectory = Ordner;
             Kasse("INIT");
             Assert.Contains("master secret renewed", Bildschirm());
-            Assert.True(File.Exists(Schluesseldatei));
+            // The file holds the 48-byte key protected for the user, not the key itself.
+            Assert.Equal(48, ProtectedData.Unprotect(File.ReadAllBytes(Schluesseldatei), null, DataProtectionScope.CurrentUser).Length);
             Assert.True(KeineAntwort());
 
             Kasse("SHOW-DBOXCCTRX", "10|+|000000001250|EUR|4711|VISA|007");
