@@ -65,11 +65,13 @@ namespace KassePelrivexOrdermanSol
                     sw.Close();
                 }
             }
-            catch (IOException)
+            catch (IOException e)
             {
                 // A file still held open by the other side raises IOException. The whole write is
-                // then repeated, including the wait for the file to disappear.
-                WriteOrdermanFile(text, ws);
+                // then repeated, including the wait for the file to disappear. Without such a
+                // file (e.g. a missing folder) a repeat would fail alike, so it is only logged.
+                if (File.Exists(filename)) WriteOrdermanFile(text, ws);
+                else WriteLog.WriteLogFile(e.Message);
             }
             catch (Exception e)
             {
@@ -100,9 +102,10 @@ namespace KassePelrivexOrdermanSol
                     sw.Close();
                 }
             }
-            catch (IOException)
+            catch (IOException e)
             {
-                WriteOrdermanFile(text, text2, ws);
+                if (File.Exists(filename)) WriteOrdermanFile(text, text2, ws);
+                else WriteLog.WriteLogFile(e.Message);
             }
             catch (Exception e)
             {
@@ -133,9 +136,10 @@ namespace KassePelrivexOrdermanSol
                     sw.Close();
                 }
             }
-            catch (IOException)
+            catch (IOException e)
             {
-                WriteOrdermanFile(text, text2, text3, text4, ws);
+                if (File.Exists(filename)) WriteOrdermanFile(text, text2, text3, text4, ws);
+                else WriteLog.WriteLogFile(e.Message);
             }
             catch (Exception e)
             {
@@ -167,9 +171,10 @@ namespace KassePelrivexOrdermanSol
                     sw.Close();
                 }
             }
-            catch (IOException)
+            catch (IOException e)
             {
-                WriteOrdermanFile(text, list, ws);
+                if (File.Exists(filename)) WriteOrdermanFile(text, list, ws);
+                else WriteLog.WriteLogFile(e.Message);
             }
             catch (Exception e)
             {

@@ -122,6 +122,15 @@ namespace KassePelrivexOrdermanSol.Tests
         {
             Kasse("TESTORDERMANEXE");
             Assert.Equal(new[] { "OK" }, Antwort());
+
+            // An answer that cannot be written (the exchange folder is gone) is given up; the
+            // bridge goes on answering once the folder is back.
+            Kasse("MBOX-YN-Q", "Wirklich stornieren?", "Frage");
+            Directory.Delete(Austausch, true);
+            Konsole("tap 1001 btnOk");
+            Directory.CreateDirectory(Austausch);
+            Kasse("TESTORDERMANEXE");
+            Assert.Equal(new[] { "OK" }, Antwort());
         }
 
         [Fact]
