@@ -198,8 +198,9 @@ namespace KassePelrivexOrdermanSol
             string inst = string.Empty;
             blisteinlesen = false;
             string filename = string.Empty;
-            // Lines up to and including the first list marker fill these four slots in file order.
-            // Slots 2 and 3 stay null unless the file has that many header lines.
+            // Lines up to and including the first list marker fill these four slots in file order;
+            // header lines past them are not kept. Slots 2 and 3 stay null unless the file has
+            // that many header lines.
             string[] lines = new string[] { string.Empty, string.Empty, null, null };
             list = new List<string>();
             try
@@ -230,7 +231,7 @@ namespace KassePelrivexOrdermanSol
                             {
                                 list.Add(line);
                             }
-                            else
+                            else if (index < lines.Length)
                             {
                                 lines[index] = line;
                                 index++;
@@ -421,8 +422,8 @@ namespace KassePelrivexOrdermanSol
             string inst = string.Empty;
             blisteinlesen = false;
             string filename = clsVariablen.GetPathMfserver  + "pc-om" + ws.Trim() + ".txt";
-            // This overload has only two header slots, so the header before the list marker may be
-            // at most two lines long.
+            // This overload has only two header slots; header lines past them before the list
+            // marker are not kept.
             string[] lines = new string[] { string.Empty, string.Empty};
             list = new List<string>();
             try
@@ -446,7 +447,7 @@ namespace KassePelrivexOrdermanSol
                         {
                             list.Add(line);
                         }
-                        else
+                        else if (index < lines.Length)
                         {
                             lines[index] = line;
                             index++;
@@ -751,7 +752,7 @@ namespace KassePelrivexOrdermanSol
                         {
                             list.Add(line);
                         }
-                        else
+                        else if (index < lines.Length)
                         {
                             lines[index] = line;
                             index++;

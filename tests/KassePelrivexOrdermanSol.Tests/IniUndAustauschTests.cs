@@ -82,6 +82,18 @@ namespace KassePelrivexOrdermanSol.Tests
             lines = OrdermanFilePCOM.ReadOrdermanFile("001", od);
             Assert.Equal(new[] { "SHOW-DBOXZADISP", "10,00", "REFRESH-ZLGZART", null }, lines);
             Assert.Equal(new List<string> { "01|Bar", "02|Karte" }, od.OMDaten.OMList);
+
+            // Header lines past the slots are not kept; the file is read and taken away.
+            string datei = Path.Combine(Austausch, "pc-om001.txt");
+            Lege("pc-om001.txt", "SHOW-DBOXZADISP", "10,00", "Tisch 4", "Kasse 1", "Bar", "REFRESH-ZLGZART", "01|Bar");
+            lines = OrdermanFilePCOM.ReadOrdermanFile("001", od);
+            Assert.Equal(new[] { "SHOW-DBOXZADISP", "10,00", "Tisch 4", "Kasse 1" }, lines);
+            Assert.Equal(new List<string> { "01|Bar" }, od.OMDaten.OMList);
+            Assert.False(File.Exists(datei));
+            // The two-slot overload knows no REFRESH-ZLGZART.
+            Lege("pc-om001.txt", "SHOW-DBOXZADISP", "10,00", "REFRESH-ZLGZART", "01|Bar");
+            Assert.Equal(new[] { "SHOW-DBOXZADISP", "10,00" }, OrdermanFilePCOM.ReadOrdermanFile("001"));
+            Assert.False(File.Exists(datei));
         }
 
         [Fact]
