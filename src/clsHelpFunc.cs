@@ -245,6 +245,7 @@ namespace KassePelrivexOrdermanSol
             g__.InterpolationMode = InterpolationMode.HighQualityBicubic;
             g__.DrawImage((Image)b_crop, 0, 0, (int)targetwidth, (int)targetheight);
             g__.Dispose();
+            b_crop.Dispose();
 
             Bitmap target2 = new Bitmap(target.Width, target.Height);
 
@@ -263,6 +264,7 @@ namespace KassePelrivexOrdermanSol
 
                 }
             }
+            target.Dispose();
 
             return target2;
         }
@@ -399,6 +401,7 @@ namespace KassePelrivexOrdermanSol
             g__.InterpolationMode = InterpolationMode.HighQualityBicubic;
             g__.DrawImage((Image)b_crop, 0, 0, (int)targetwidth, (int)targetheight);
             g__.Dispose();
+            b_crop.Dispose();
 
             Bitmap target2 = new Bitmap(target.Width, target.Height);
 
@@ -415,6 +418,7 @@ namespace KassePelrivexOrdermanSol
 
                    }
             }
+            target.Dispose();
 
             return target2;
         }
@@ -968,7 +972,7 @@ namespace KassePelrivexOrdermanSol
                 return new List<clsZaart>();
             }
         }
-        public static void PrintBillToOMGuertel(OrdermanDevice OD)
+        public static void PrintBillToOMGuertel(OrdermanDevice OD, bool wiederholt = false)
         {
             StreamReader file = null;
             try
@@ -994,11 +998,15 @@ namespace KassePelrivexOrdermanSol
 
                 }
             }
-            catch (IOException)
+            catch (IOException ioEx)
             {
-                // On an IOException the method calls itself and reads the file again from the
-                // start. Each call's finally closes its own reader.
-                PrintBillToOMGuertel(OD);
+                // On an IOException the method calls itself once and reads the file again from
+                // the start; a second failure is logged. Each call's finally closes its own reader.
+                if (!wiederholt)
+                    PrintBillToOMGuertel(OD, true);
+                else
+                    WriteLog.OnLogFileEvent(new object(),
+                       new LogFileArgs(ioEx, "PrintBillToGuertel", ioEx.Message, "clsHelpFunc"));
             }
             catch (Exception ex)
             {
