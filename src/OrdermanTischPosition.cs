@@ -64,27 +64,29 @@ namespace KassePelrivexOrdermanSol
             }
         }
         /// <summary>
-        /// With the Swiss setting the cut is at the last '.', otherwise at the last ','. The
-        /// formatted text must contain that character, or Substring throws.
+        /// The formatted quantity is cut at the culture's decimal separator, "3.00" or "3,00"
+        /// giving "3".
         /// </summary>
         public string FMenge
         {
             get
             {
                 string menge_ = string.Format("{0:F}", double.Parse(menge));
+                // The cut is at the decimal separator that this format used.
+                string trenner = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                 if (clsVariablen.schweiz)
                 {
                     if (vorz == "-")
-                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf('.'));
+                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf(trenner));
                     else
-                        menge_ = menge_.Substring(0, menge_.LastIndexOf('.'));
+                        menge_ = menge_.Substring(0, menge_.LastIndexOf(trenner));
                 }
                 else
                 {
                     if (vorz == "-")
-                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf(','));
+                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf(trenner));
                     else
-                        menge_ = menge_.Substring(0, menge_.LastIndexOf(','));
+                        menge_ = menge_.Substring(0, menge_.LastIndexOf(trenner));
                 }
                 return menge_;
             }
@@ -95,19 +97,21 @@ namespace KassePelrivexOrdermanSol
             get
             {
                 string menge_ = string.Format("{0:F}", double.Parse(menge2));
+                // The cut is at the decimal separator that this format used.
+                string trenner = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                 if (clsVariablen.schweiz)
                 {
                     if (vorz == "-")
-                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf('.'));
+                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf(trenner));
                     else
-                        menge_ = menge_.Substring(0, menge_.LastIndexOf('.'));
+                        menge_ = menge_.Substring(0, menge_.LastIndexOf(trenner));
                 }
                 else
                 {
                     if (vorz == "-")
-                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf(','));
+                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf(trenner));
                     else
-                        menge_ = menge_.Substring(0, menge_.LastIndexOf(','));
+                        menge_ = menge_.Substring(0, menge_.LastIndexOf(trenner));
                 }
                 return menge_;
             }
@@ -118,7 +122,7 @@ namespace KassePelrivexOrdermanSol
         {
             get
             {
-                string arnr_ = string.Format("{0:F}", double.Parse(tiarnr));
+                string arnr_ = string.Format("{0:F0}", double.Parse(tiarnr));
                 return arnr_;
             }
         }

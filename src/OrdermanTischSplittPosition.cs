@@ -25,6 +25,7 @@ namespace KassePelrivexOrdermanSol
         string menge2;
         string suvorz;
         string subetrag;
+        string raumid;
 
         int aktposition = 0;
         int origposition = 0;
@@ -94,6 +95,12 @@ namespace KassePelrivexOrdermanSol
                     tipreis = data[5].Trim();
                     tibondruck = data[6].Trim();
 
+                    // Fields 7 to 9 are loaded from this line because GetNewStringTisch writes
+                    // them back into the rebuilt string.
+                    suvorz = data[7].Trim();
+                    subetrag = data[8].Trim();
+                    raumid = data[9].Trim();
+
                     menge2 = data[10].Trim();
                     int mild = int.Parse(menge);
                     int mild2 = int.Parse(menge2);
@@ -154,10 +161,11 @@ namespace KassePelrivexOrdermanSol
                     tipreis = data[5].Trim();
                     tibondruck = data[6].Trim();
 
-                    // Fields 7 and 8 are loaded from this line because GetNewStringTisch writes
+                    // Fields 7 to 9 are loaded from this line because GetNewStringTisch writes
                     // them back into the rebuilt string.
                     suvorz = data[7].Trim();
                     subetrag = data[8].Trim();
+                    raumid = data[9].Trim();
 
                     menge2 = data[10].Trim();
                     int mild = int.Parse(menge);
@@ -350,10 +358,8 @@ namespace KassePelrivexOrdermanSol
             sb.Append(suvorz);
             sb.Append("|");
             sb.Append(subetrag);
-            // Appended directly to field 8 with no separator. The following empty field 9 keeps
-            // menge2 at index 10.
-            sb.Append("00000"); // raumid bleibt bei Split in den Tischen gleich
             sb.Append("|");
+            sb.Append(raumid); // raumid bleibt bei Split in den Tischen gleich
             sb.Append("|");
             sb.Append(menge2);
             return sb.ToString();
@@ -368,27 +374,29 @@ namespace KassePelrivexOrdermanSol
         }
 
         /// <summary>
-        /// Formats the quantity with "F" and cuts it at the last comma, so a separator-free result
-        /// makes Substring throw. A "-" sign is put in front. Example: "3,00" becomes "3".
+        /// Formats the quantity with "F" and cuts it at the culture's decimal separator. A "-"
+        /// sign is put in front. Example: "3,00" or "3.00" becomes "3".
         /// </summary>
         public string FMenge
         {
             get
             {
                 string menge_ = string.Format("{0:F}", double.Parse(menge));
+                // The cut is at the decimal separator that this format used.
+                string trenner = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                 if (clsVariablen.schweiz)
                 {
                     if (vorz == "-")
-                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf(','));
+                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf(trenner));
                     else
-                        menge_ = menge_.Substring(0, menge_.LastIndexOf(','));
+                        menge_ = menge_.Substring(0, menge_.LastIndexOf(trenner));
                 }
                 else
                 {
                     if (vorz == "-")
-                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf(','));
+                        menge_ = vorz + menge_.Substring(0, menge_.LastIndexOf(trenner));
                     else
-                        menge_ = menge_.Substring(0, menge_.LastIndexOf(','));
+                        menge_ = menge_.Substring(0, menge_.LastIndexOf(trenner));
                 }
                 return menge_;
             }
@@ -398,7 +406,7 @@ namespace KassePelrivexOrdermanSol
         {
             get
             {
-                string arnr_ = string.Format("{0:F}", double.Parse(tiarnr));
+                string arnr_ = string.Format("{0:F0}", double.Parse(tiarnr));
                 return arnr_;
             }
         }
