@@ -928,7 +928,7 @@ namespace KassePelrivexOrdermanSol
                 this.iarnr = 9999;
                 // The fallback keeps iarnr and bsnummer consistent, since 9999 minus 9900 is 99
                 // and not 9.
-                this.bsnummer = 9;
+                this.bsnummer = 99;
                 this.bsarnr = "9999";
                 this.bsarbez = "Fehler";
             }

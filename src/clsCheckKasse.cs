@@ -45,6 +45,11 @@ namespace KassePelrivexOrdermanSol
                 WriteLog.OnLogFileEvent(new object(),
                        new LogFileArgs(ex, "StartKasseIfNotRunning", ex.Message, "clsCheckKasse"));
             }
+            finally
+            {
+                // A failed start leaves the saved directory restored too.
+                if (savepath.Length > 0) Environment.CurrentDirectory = savepath;
+            }
         }     
         
     }  
