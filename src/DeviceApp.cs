@@ -37,6 +37,7 @@ namespace KassePelrivexOrdermanSol
         private HermesForms.frmProgress frmprogress = null;
 
         private ORDERMAN.OmanDRV.Hermes.Bluetooth.IBeltPrinterJob _printerJob = null;
+        private bool _druckWiederholt = false;
         private HermesForms.frmBonieren _bonierFenster = null;
         private HermesForms.frmTischplan _tischplan = null;
         private HermesForms.frmOrDisp _ordisp = null;
@@ -1700,11 +1701,30 @@ namespace KassePelrivexOrdermanSol
                     // included, goes out as one job.
                     printerJob.Commands.PrintOutJob();
                 }
+                else
+                {
+                    // Without a receipt file nothing is printed and no job completes: "F" now.
+                    printerJob.Close();
+                    _printerJob = null;
+                    OrdermanFilePCOM.WriteOrdermanFile("F", "Druck abgebrochen|", _ws);
+                }
             }
-            catch (System.IO.IOException)
+            catch (System.IO.IOException ioEx)
             {
                 printerJob.Close();
-                PrintBillOnBeltPrinter(omdaten);
+                // The closed job is not pending, so the repeat answers no "OK" for it.
+                _printerJob = null;
+                // The receipt file is read once more; if it still fails, the till gets "F".
+                if (!_druckWiederholt)
+                {
+                    _druckWiederholt = true;
+                    PrintBillOnBeltPrinter(omdaten);
+                }
+                else
+                {
+                    WriteLog.OnLogFileEvent(new object(), new LogFileArgs(ioEx, "PrintBillToGuertel", ioEx.Message, "DeviceApp"));
+                    OrdermanFilePCOM.WriteOrdermanFile("F", "Druck abgebrochen|", _ws);
+                }
             }
             catch (Exception printEx)
             {
@@ -1716,6 +1736,7 @@ namespace KassePelrivexOrdermanSol
             {
                 if (sr != null)
                     sr.Close();
+                _druckWiederholt = false;
                 // The finally block also runs after the IO retry, so a replaced job always ends
                 // with "OK" to the till and a cleared _printerJob.
                 if (specialService)
@@ -2086,9 +2107,9 @@ namespace KassePelrivexOrdermanSol
             foreach (string entry in omdaten.GaList)
             {
                 string[] ga = clsHelpFunc.SplittData(entry);
-                // Index 3 is read without a length check, and this loop runs before the try block.
-                // A guest line with fewer than four fields throws straight out of the method.
-                if (ga[3].Trim() == "K" || ga[3].Trim() == "S")
+                // This loop runs before the try block, so a line without a fourth field is
+                // passed over here.
+                if (ga.Length > 3 && (ga[3].Trim() == "K" || ga[3].Trim() == "S"))
                 {
                     sitztailer = true;
                     break;
@@ -2128,7 +2149,8 @@ namespace KassePelrivexOrdermanSol
                     Record entry = new Record(recDefinition);
                     string[] ga = aktGa.Split('|');
                     entry.Cells[0].Value = ga[1].Trim();
-                    entry.Cells[1].Value = clsHelpFunc.FormatDouble2Gaeste(clsHelpFunc.GetDoubleFromString(ga[2]));
+                    // A line without a guest count shows none, as a count of 0 does.
+                    entry.Cells[1].Value = ga.Length > 2 ? clsHelpFunc.FormatDouble2Gaeste(clsHelpFunc.GetDoubleFromString(ga[2])) : string.Empty;
                     entry.Tag = ga[0].Trim();
                     xListGA.Add(entry);
                     // The last line for a table wins, because an earlier detail entry with the
@@ -2190,12 +2212,10 @@ namespace KassePelrivexOrdermanSol
                         entry.Tag = ga[0].Trim();
                         xListGAx.Add(entry);
                     }
-                    // The K and S comparisons use the untrimmed field, unlike the detection loop
-                    // above, which trims. A padded "K " counts for detection but is not put into
-                    // either list.
+                    // The K and S comparisons trim the field, as the detection loop above does.
                     if (ga.Length > 3 & sitztailer)
                     {
-                        if (ga[3] == "K")
+                        if (ga[3].Trim() == "K")
                         {
                             Record entry = new Record(recDefinition);
                             entry.Cells[0].Value = ga[1].Trim();
@@ -2203,7 +2223,7 @@ namespace KassePelrivexOrdermanSol
                             entry.Tag = ga[0].Trim();
                             xListGAk.Add(entry);
                         }
-                        if (ga[3] == "S")
+                        if (ga[3].Trim() == "S")
                         {
                             Record entry = new Record(recDefinition);
                             entry.Cells[0].Value = ga[1].Trim();

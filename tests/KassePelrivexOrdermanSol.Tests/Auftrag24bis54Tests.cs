@@ -103,10 +103,19 @@ namespace KassePelrivexOrdermanSol.Tests
             Assert.True(File.Exists(Path.Combine(Ordner, "om", "SIGN", antwort[1])));
 
             // PRINT-OMG as the first job that is not a list: the bill the till left in PAOM.
-            File.WriteAllLines(Path.Combine(Ordner, "om", "KASSE", "OM001.rec"), new[] { "Rechnung 4711", antwort[1], "1 Bier 3.50" }, Ansi);
+            string bon = Path.Combine(Ordner, "om", "KASSE", "OM001.rec");
+            File.WriteAllLines(bon, new[] { "Rechnung 4711", antwort[1], "1 Bier 3.50" }, Ansi);
             Kasse("PRINT-OMG");
             Assert.Equal(new[] { "OK" }, Antwort());
             Assert.Contains("belt printer job\n  Rechnung 4711\n  1 Bier 3.50\n", Bildschirm().Replace("\r", ""));
+
+            // A bill that stays locked is read once more, then given up with one "F".
+            using (new FileStream(bon, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Kasse("PRINT-OMG");
+                Assert.Equal(new[] { "F", "Druck abgebrochen|" }, Antwort());
+            }
+            Assert.True(KeineAntwort());
         }
 
         [Fact]

@@ -149,6 +149,14 @@ namespace KassePelrivexOrdermanSol.Tests
             Konsole("tap 1001 btnOK");
             Assert.Equal(new[] { "ZI12    |1200" }, Antwort());
 
+            // A guest line without a guest count still comes into the full list.
+            Kasse("REFRESH-GA", "ZI12|Müller|1200|", "ZI16|Huber");
+            Kasse("SHOW-DBOXGADISP", "");
+            Assert.Contains("lstGa[1]: Huber", Bildschirm());
+            Konsole("row 1001 lstGa 1");
+            Konsole("tap 1001 btnOK");
+            Assert.Equal(new[] { "ZI16    " }, Antwort());
+
             // An empty list reaches the handheld as one.
             Kasse("REFRESH-BD");
             Kasse("SHOW-DBOXBDDISP");
