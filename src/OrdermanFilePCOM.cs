@@ -65,11 +65,13 @@ namespace KassePelrivexOrdermanSol
                     sw.Close();
                 }
             }
-            catch (IOException)
+            catch (IOException e)
             {
                 // A file still held open by the other side raises IOException. The whole write is
-                // then repeated, including the wait for the file to disappear.
-                WriteOrdermanFile(text, ws);
+                // then repeated, including the wait for the file to disappear. Without such a
+                // file (e.g. a missing folder) a repeat would fail alike, so it is only logged.
+                if (File.Exists(filename)) WriteOrdermanFile(text, ws);
+                else WriteLog.WriteLogFile(e.Message);
             }
             catch (Exception e)
             {
@@ -100,9 +102,10 @@ namespace KassePelrivexOrdermanSol
                     sw.Close();
                 }
             }
-            catch (IOException)
+            catch (IOException e)
             {
-                WriteOrdermanFile(text, text2, ws);
+                if (File.Exists(filename)) WriteOrdermanFile(text, text2, ws);
+                else WriteLog.WriteLogFile(e.Message);
             }
             catch (Exception e)
             {
@@ -133,9 +136,10 @@ namespace KassePelrivexOrdermanSol
                     sw.Close();
                 }
             }
-            catch (IOException)
+            catch (IOException e)
             {
-                WriteOrdermanFile(text, text2, text3, text4, ws);
+                if (File.Exists(filename)) WriteOrdermanFile(text, text2, text3, text4, ws);
+                else WriteLog.WriteLogFile(e.Message);
             }
             catch (Exception e)
             {
@@ -167,9 +171,10 @@ namespace KassePelrivexOrdermanSol
                     sw.Close();
                 }
             }
-            catch (IOException)
+            catch (IOException e)
             {
-                WriteOrdermanFile(text, list, ws);
+                if (File.Exists(filename)) WriteOrdermanFile(text, list, ws);
+                else WriteLog.WriteLogFile(e.Message);
             }
             catch (Exception e)
             {
@@ -193,8 +198,9 @@ namespace KassePelrivexOrdermanSol
             string inst = string.Empty;
             blisteinlesen = false;
             string filename = string.Empty;
-            // Lines up to and including the first list marker fill these four slots in file order.
-            // Slots 2 and 3 stay null unless the file has that many header lines.
+            // Lines up to and including the first list marker fill these four slots in file order;
+            // header lines past them are not kept. Slots 2 and 3 stay null unless the file has
+            // that many header lines.
             string[] lines = new string[] { string.Empty, string.Empty, null, null };
             list = new List<string>();
             try
@@ -225,7 +231,7 @@ namespace KassePelrivexOrdermanSol
                             {
                                 list.Add(line);
                             }
-                            else
+                            else if (index < lines.Length)
                             {
                                 lines[index] = line;
                                 index++;
@@ -416,8 +422,8 @@ namespace KassePelrivexOrdermanSol
             string inst = string.Empty;
             blisteinlesen = false;
             string filename = clsVariablen.GetPathMfserver  + "pc-om" + ws.Trim() + ".txt";
-            // This overload has only two header slots, so the header before the list marker may be
-            // at most two lines long.
+            // This overload has only two header slots; header lines past them before the list
+            // marker are not kept.
             string[] lines = new string[] { string.Empty, string.Empty};
             list = new List<string>();
             try
@@ -441,7 +447,7 @@ namespace KassePelrivexOrdermanSol
                         {
                             list.Add(line);
                         }
-                        else
+                        else if (index < lines.Length)
                         {
                             lines[index] = line;
                             index++;
@@ -746,7 +752,7 @@ namespace KassePelrivexOrdermanSol
                         {
                             list.Add(line);
                         }
-                        else
+                        else if (index < lines.Length)
                         {
                             lines[index] = line;
                             index++;
