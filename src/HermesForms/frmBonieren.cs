@@ -889,7 +889,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 string hashkarte = clsVariablen.hashKarteKurzBez[_omdaten.KarteLautEinstellungen].ToString();
                 foreach (DictionaryEntry entry in clsVariablen.hashKarteList)
                 {
-                    if (entry.Key.ToString().Contains(hashkarte))
+                    if (entry.Key.ToString() == hashkarte)
                     {
                         _omdaten.HashTabKarte = (Hashtable)entry.Value;
                         _omdaten.Kartennamen = entry.Key.ToString();
