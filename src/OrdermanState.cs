@@ -507,7 +507,7 @@ namespace KassePelrivexOrdermanSol
                     break;
                 case clsInstructions.REFRESHTISCH:
                 case clsInstructions.REFRESHTISCHPGUP:
-                case clsInstructions.REFRESHTISCHPGDDN:
+                case clsInstructions.REFRESHTISCHPGDN:
                     app.ShowBonierFensterDelegate(daten);
                     break;
                 case clsInstructions.REFRESHGANAME:

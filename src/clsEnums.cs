@@ -57,10 +57,7 @@ namespace KassePelrivexOrdermanSol
         public const string REFRESHARE = "REFRESH-ARE";
         public const string REFRESHSUTISCH = "REFRESH-SUTISCH";
         public const string REFRESHTISCHPGUP = "REFRESH-TISCH-PGUP";
-        /// <summary>
-        /// The name has "PGDDN" but the value is "PGDN".
-        /// </summary>
-        public const string REFRESHTISCHPGDDN = "REFRESH-TISCH-PGDN";
+        public const string REFRESHTISCHPGDN = "REFRESH-TISCH-PGDN";
         public const string SHOWDBOXREDRUCK = "SHOW-DBOXREDRUCK";
         public const string SHOWDBOXRETRZI = "SHOW-DBOXRETRZI";
         public const string REFRESHGANAMEZI = "REFRESH-GANAMEZI";
