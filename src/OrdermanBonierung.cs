@@ -174,8 +174,6 @@ namespace KassePelrivexOrdermanSol
 
         public void WriteBonierungToFile(OrdermanDevice OD)
         {
-            int _TSplitIndex = 0;
-            
             try
             {
             }

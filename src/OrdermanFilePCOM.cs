@@ -626,9 +626,6 @@ namespace KassePelrivexOrdermanSol
                 if (File.Exists(filename))
                 {
                     
-                    string ret = string.Empty;
-                    string inst1 = inst;
-                    
                     StreamReader sr = new StreamReader(filename, Encoding.GetEncoding(1252)); 
                     string line = sr.ReadToEnd();
                     sr.Close();
@@ -792,7 +789,7 @@ namespace KassePelrivexOrdermanSol
             string path;
             if (clsVariablen.Path.Length > 0)
             {
-                path = path = clsVariablen.Path + @"\";
+                path = clsVariablen.Path + @"\";
             }
             else
             {
@@ -817,7 +814,7 @@ namespace KassePelrivexOrdermanSol
             string filename = string.Empty;
             if (clsVariablen.Path.Length > 0)
             {
-                path = path = clsVariablen.Path + @"\";
+                path = clsVariablen.Path + @"\";
             }
             else
             {

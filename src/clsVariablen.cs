@@ -32,7 +32,7 @@ namespace KassePelrivexOrdermanSol
             // Missing keys come back as the empty default. The 255-char buffer includes the
             // terminating null, so at most 254 characters are returned and longer values are cut
             // off.
-            int i = GetPrivateProfileString(Section, Key, "", temp,  255, this.path);
+            GetPrivateProfileString(Section, Key, "", temp,  255, this.path);
               
             return temp.ToString();
         }
