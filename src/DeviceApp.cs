@@ -1676,7 +1676,7 @@ namespace KassePelrivexOrdermanSol
                         }
                         // Image slot 1 matches the index used by CopyImageToDevice, and the x
                         // offset comes from PRINTIMAGE1XPOS in the ini file.
-                        printerJob.Commands.PrintStoredImage((short)clsVariablen.BTPrinterFileXpos, (short)0, 1);
+                        printerJob.Commands.PrintStoredImage((short)clsVariablen.BTPrinterFileXpos, 0, 1);
                         printerJob.Commands.PaperFeed(50);
                     }
 
@@ -2115,8 +2115,7 @@ namespace KassePelrivexOrdermanSol
                     break;
                 }
             }
-            string recDefinition1 = "Kartei";
-            RecordDefinition recDefinition = _device.Resources.RecordDefinitions[recDefinition1];
+            RecordDefinition recDefinition = _device.Resources.RecordDefinitions["Kartei"];
 
             int counter = 0;
             try
@@ -2292,8 +2291,7 @@ namespace KassePelrivexOrdermanSol
         {
             HermesForms.frmProgress prog = null;
             if (clsVariablen.hashRecordsGa == null) clsVariablen.hashRecordsGa = new Hashtable();
-            string recDefinition1 = "Artikel2";
-            RecordDefinition recDefinition = _device.Resources.RecordDefinitions[recDefinition1];
+            RecordDefinition recDefinition = _device.Resources.RecordDefinitions["Artikel2"];
             int counter = 0;
             try
             {
@@ -2393,8 +2391,7 @@ namespace KassePelrivexOrdermanSol
         {
             HermesForms.frmProgress prog = null;
             if (clsVariablen.hashRecordsBD == null) clsVariablen.hashRecordsBD = new Hashtable();
-            string recDefinition1 = "Artikel";
-            RecordDefinition recDefinition = _device.Resources.RecordDefinitions[recDefinition1];
+            RecordDefinition recDefinition = _device.Resources.RecordDefinitions["Artikel"];
             int counter = 0;
             try
             {
@@ -2453,8 +2450,7 @@ namespace KassePelrivexOrdermanSol
         {
             HermesForms.frmProgress prog = null;
             if (clsVariablen.hashRecordsSG == null) clsVariablen.hashRecordsSG = new Hashtable();
-            string recDefinition1 = "Artikel2";
-            RecordDefinition recDefinition = _device.Resources.RecordDefinitions[recDefinition1];
+            RecordDefinition recDefinition = _device.Resources.RecordDefinitions["Artikel2"];
             int counter = 0;
             try
             {
