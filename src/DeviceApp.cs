@@ -896,8 +896,8 @@ namespace KassePelrivexOrdermanSol
                     {
                         _bonierFenster.StopMinutenTimer();
                     }
-                    HermesForms.frmFunktionen _untergruppe = new HermesForms.frmFunktionen(_device, _ws, param, _omdaten);
-                    _untergruppe.Show();
+                    HermesForms.frmFunktionen funktionen = new HermesForms.frmFunktionen(_device, _ws, param, _omdaten);
+                    funktionen.Show();
                 }
             }
             catch (Exception ex)
@@ -1935,7 +1935,7 @@ namespace KassePelrivexOrdermanSol
                     // groups each downloaded window adds 14, so the bar stops at 98 rather than
                     // 100. The division only runs inside the loop, so an empty group list never
                     // divides by zero.
-                    int analyprozProz = 100 / (omdaten.omListWG.Count); // 100 / Anzahl der Rezordssets und rechentechnisch abzurunden
+                    int prozentProListe = 100 / (omdaten.omListWG.Count); // 100 / Anzahl der Rezordssets und rechentechnisch abzurunden
                     // Only groups that have an article entry become record sets. numDispWindows
                     // therefore counts downloaded windows, not loop passes, and the record-set ids
                     // stay consecutive from 0.
@@ -1985,7 +1985,7 @@ namespace KassePelrivexOrdermanSol
                         // Each record set is downloaded and transmitted on its own, so the device
                         // receives groups one by one and the progress bar advances after each.
                         _device.Data.Download(dispWindow);
-                        prog.SetProgressValue(numDispWindows * analyprozProz);
+                        prog.SetProgressValue(numDispWindows * prozentProListe);
                         ((IDevice)_device).Transmit();
                     }
                 }
@@ -2401,25 +2401,25 @@ namespace KassePelrivexOrdermanSol
                 if (omdaten.BDList.Count != 0)
                     multiprog = 100 / (omdaten.BDList.Count);
 
-                int counterXlistGAx = 3000;
+                int counterXlistBDx = 3000;
                 counter = 0;
-                RecordSet xListBDx = new RecordSet(counterXlistGAx, recDefinition, "XLISTBDX");
-                foreach (string aktGa in omdaten.BDList)
+                RecordSet xListBDx = new RecordSet(counterXlistBDx, recDefinition, "XLISTBDX");
+                foreach (string aktBd in omdaten.BDList)
                 {
-                    counterXlistGAx++;
+                    counterXlistBDx++;
                     counter++;
                     Record entry = new Record(recDefinition);
-                    string[] ga = aktGa.Split('|');
+                    string[] bd = aktBd.Split('|');
                     // From POS version 150201 on, the staff number is written without leading
                     // zeros, so "007" is shown as "7". The tag keeps the original trimmed text.
                     // int.Parse throws on a non-numeric number, which aborts the whole staff list.
                     if (omdaten.VersionPOS >= 150201)
-                        entry.Cells[0].Value = int.Parse(ga[0]).ToString();
+                        entry.Cells[0].Value = int.Parse(bd[0]).ToString();
                     else
-                        entry.Cells[0].Value = ga[0];
-                    entry.Cells[1].Value = ga[1];
+                        entry.Cells[0].Value = bd[0];
+                    entry.Cells[1].Value = bd[1];
 
-                    entry.Tag = ga[0].Trim();
+                    entry.Tag = bd[0].Trim();
                     xListBDx.Add(entry);
                 }
                 if (clsVariablen.hashRecordsBD != null)
@@ -2460,19 +2460,19 @@ namespace KassePelrivexOrdermanSol
                 if (omdaten.SgList.Count != 0)
                     multiprog = 100 / (omdaten.SgList.Count);
 
-                int counterXlistGAx = 8000;
+                int counterXlistSGx = 8000;
                 counter = 0;
-                RecordSet xListSGx = new RecordSet(counterXlistGAx, recDefinition, "XLISTSGX");
-                foreach (string aktGa in omdaten.SgList)
+                RecordSet xListSGx = new RecordSet(counterXlistSGx, recDefinition, "XLISTSGX");
+                foreach (string aktSg in omdaten.SgList)
                 {
-                    counterXlistGAx++;
+                    counterXlistSGx++;
                     counter++;
                     Record entry = new Record(recDefinition);
 
                     // A cancellation reason is both the displayed text and the tag, so the device
                     // returns exactly the trimmed reason string.
-                    entry.Cells[0].Value = aktGa.Trim();
-                    entry.Tag = aktGa.Trim();
+                    entry.Cells[0].Value = aktSg.Trim();
+                    entry.Tag = aktSg.Trim();
                     xListSGx.Add(entry);
                 }
                 if (clsVariablen.hashRecordsSG != null)

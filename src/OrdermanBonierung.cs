@@ -54,12 +54,12 @@ namespace KassePelrivexOrdermanSol
         {
             this.multiplier = multiplier;
             this.index = index;
-            string[] arrlaenge1 = bonierliste[index].Split('|');
-            if (arrlaenge1[6] == "J")
+            string[] felder = bonierliste[index].Split('|');
+            if (felder[6] == "J")
                 tipos = string.Empty;
             else
-                tipos = arrlaenge1[0].Trim();
-            arnr = arrlaenge1[3].Trim();
+                tipos = felder[0].Trim();
+            arnr = felder[3].Trim();
             this.m_sparteFromListe = string.Empty;
         }
         /// <summary>
