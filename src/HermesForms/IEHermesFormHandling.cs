@@ -70,7 +70,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             catch (Exception ex)
             {
-                string test = ex.Message;
             }
 
         }
@@ -241,7 +240,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 // Any error during loading is logged with the workstation id and swallowed, so the
                 // dialog still opens with whatever had been set so far.
                 WriteLog.WriteLogFile("Error: frmMessageBox" + _ws + " " + ex.Message);
-                string ftest = ex.Message;
             }
         }
     

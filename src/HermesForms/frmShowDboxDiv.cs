@@ -39,7 +39,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             catch (Exception ex)
             {
-                string sss = ex.Message;
             }
         }
 
@@ -134,7 +133,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 // Any exception is logged together with the workstation, and the form is still
                 // shown.
                 WriteLog.WriteLogFile("Error: frmMessageBox" + _ws + " " + e.Message);
-                string sss = e.Message;
             }
         }
 

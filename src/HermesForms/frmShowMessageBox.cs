@@ -44,7 +44,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             catch (Exception ex)
             {
-                string sss = ex.Message;
             }
         }
 
@@ -198,7 +197,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
             catch (Exception e)
             {
                 WriteLog.WriteLogFile("Error: frmMessageBox" + _ws + " " + e.Message);
-                string sss = e.Message;
             }
         }
 
