@@ -177,7 +177,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             else
             {
-                int Read = 0;
                 string rData = "|";
 
                 // On timeout the buttons come back so staff can retry.
@@ -200,7 +199,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     Int64 _n = Int64.Parse(hx.ToString(), System.Globalization.NumberStyles.HexNumber);
 
                     #endregion
-                    Read = 1;
                     // Example: id 1234 becomes "1234" padded to 15 characters followed by "|".
                     string newVal = _n.ToString().PadRight(15) + rData;
                     OrdermanFilePCOM.WriteOrdermanFile("CHIP", newVal, _ws);

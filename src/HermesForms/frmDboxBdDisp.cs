@@ -56,7 +56,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
         /// </summary>
         void lstBD_CellButtonClick(object sender, ListCellButtonClickEventArgs e)
         {
-            var tmp=e.CellIndex.ToString(); //hier wird der Index übernommen
             try
             {
                 if (e.Item != null)
