@@ -91,99 +91,99 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 // later load uses the word wrap instead.
                 if (_omdaten.ShowGutscheinDaten)
                 {
-                    string[] x2 = _omdaten.Daten2.Split('|');
-                    lblMessage.Text = x2[0].Trim();
-                    lblMessage2.Text = x2[1].Trim();
-                    lblMessage3.Text = x2[2].Trim();
-                    lblMessage4.Text = x2[3].Trim();
-                    lblMessage5.Text = x2[4].Trim();
+                    string[] gutscheindaten = _omdaten.Daten2.Split('|');
+                    lblMessage.Text = gutscheindaten[0].Trim();
+                    lblMessage2.Text = gutscheindaten[1].Trim();
+                    lblMessage3.Text = gutscheindaten[2].Trim();
+                    lblMessage4.Text = gutscheindaten[3].Trim();
+                    lblMessage5.Text = gutscheindaten[4].Trim();
                     _omdaten.ShowGutscheinDaten = false;
                     return;
                 }
 
-                int i = 1;
-                string[] l = _omdaten.Daten2.Split(' ');
+                int anzahlWörter = 1;
+                string[] wörter = _omdaten.Daten2.Split(' ');
 
-                string z = string.Empty;
+                string allmsgstring = string.Empty;
 
-                int k = 0;
+                int zeile = 0;
 
                 // This uses the same three-words-per-line wrap as the info box, but with eight
                 // labels. Full lines beyond the eighth are not displayed.
                 if (_omdaten.Daten2.Length > 35)
                 {
-                    foreach (string l2 in l)
+                    foreach (string itemword in wörter)
                     {
-                        if (string.IsNullOrEmpty(l2))
+                        if (string.IsNullOrEmpty(itemword))
                         {
                             continue;
                         }
 
-                        z += l2 + " ";
+                        allmsgstring += itemword + " ";
 
-                        if (i == 3)
+                        if (anzahlWörter == 3)
                         {
-                            k++;
+                            zeile++;
 
-                            i = 0;
-                            switch (k)
+                            anzahlWörter = 0;
+                            switch (zeile)
                             {
                                 case 1:
-                                    lblMessage.Text = z;
+                                    lblMessage.Text = allmsgstring;
                                     break;
                                 case 2:
-                                    lblMessage2.Text = z;
+                                    lblMessage2.Text = allmsgstring;
                                     break;
                                 case 3:
-                                    lblMessage3.Text = z;
+                                    lblMessage3.Text = allmsgstring;
                                     break;
                                 case 4:
-                                    lblMessage4.Text = z;
+                                    lblMessage4.Text = allmsgstring;
                                     break;
                                 case 5:
-                                    lblMessage5.Text = z;
+                                    lblMessage5.Text = allmsgstring;
                                     break;
                                 case 6:
-                                    lblMessage6.Text = z;
+                                    lblMessage6.Text = allmsgstring;
                                     break;
                                 case 7:
-                                    lblMessage7.Text = z;
+                                    lblMessage7.Text = allmsgstring;
                                     break;
                                 case 8:
-                                    lblMessage8.Text = z;
+                                    lblMessage8.Text = allmsgstring;
                                     break;
                             }
-                            z = string.Empty;
+                            allmsgstring = string.Empty;
                         }
-                        i++;
+                        anzahlWörter++;
                     }
                     // The leftover partial line, which may be empty, goes into the next label.
-                    k++;
-                    switch (k)
+                    zeile++;
+                    switch (zeile)
                     {
                         case 1:
-                            lblMessage.Text = z;
+                            lblMessage.Text = allmsgstring;
                             break;
                         case 2:
-                            lblMessage2.Text = z;
+                            lblMessage2.Text = allmsgstring;
                             break;
                         case 3:
-                            lblMessage3.Text = z;
+                            lblMessage3.Text = allmsgstring;
                             break;
                         case 4:
-                            lblMessage4.Text = z;
+                            lblMessage4.Text = allmsgstring;
                             break;
                         case 5:
-                            lblMessage5.Text = z;
+                            lblMessage5.Text = allmsgstring;
                             break;
                         case 6:
-                            lblMessage6.Text = z;
+                            lblMessage6.Text = allmsgstring;
                             break;
                         case 7:
-                            lblMessage7.Text = z;
+                            lblMessage7.Text = allmsgstring;
                             break;
                         case 8:
-                            lblMessage8.Text = z;
+                            lblMessage8.Text = allmsgstring;
                             break;
                     }
 
