@@ -48,77 +48,77 @@ namespace KassePelrivexOrdermanSol.HermesForms
             {
                 Label64.Text = "Info";
 
-                int i = 1;
-                string[] l = _omdaten.Daten2.Split(' ');
+                int anzahlWörter = 1;
+                string[] wörter = _omdaten.Daten2.Split(' ');
 
-                string z = string.Empty;
+                string allmsgstring = string.Empty;
 
-                int k = 0;
+                int zeile = 0;
 
                 // A text of up to 35 characters goes unchanged into the first label. A longer text
                 // is split at spaces into lines of three words each, so 10 words give lines of 3,
                 // 3, 3 and 1 words. Empty pieces from repeated spaces are skipped.
                 if (_omdaten.Daten2.Length > 35)
                 {
-                    foreach (string l2 in l)
+                    foreach (string itemword in wörter)
                     {
-                        if (string.IsNullOrEmpty(l2))
+                        if (string.IsNullOrEmpty(itemword))
                         {
                             continue;
                         }
 
-                        z += l2 + " ";
+                        allmsgstring += itemword + " ";
 
-                        if (i == 3)
+                        if (anzahlWörter == 3)
                         {
-                            k++;
+                            zeile++;
 
-                            // Setting i to 0 here, followed by the i++ below, makes the next line
-                            // start counting at 1.
-                            i = 0;
+                            // Setting anzahlWörter to 0 here, followed by the anzahlWörter++ below, makes the
+                            // next line start counting at 1.
+                            anzahlWörter = 0;
                             // There are only five labels, so full lines after the fifth are not
                             // displayed.
-                            switch (k)
+                            switch (zeile)
                             {
                                 case 1:
-                                    lblMessage.Text = z;
+                                    lblMessage.Text = allmsgstring;
                                     break;
                                 case 2:
-                                    lblMessage2.Text = z;
+                                    lblMessage2.Text = allmsgstring;
                                     break;
                                 case 3:
-                                    lblMessage3.Text = z;
+                                    lblMessage3.Text = allmsgstring;
                                     break;
                                 case 4:
-                                    lblMessage4.Text = z;
+                                    lblMessage4.Text = allmsgstring;
                                     break;
                                 case 5:
-                                    lblMessage5.Text = z;
+                                    lblMessage5.Text = allmsgstring;
                                     break;
                             }
-                            z = string.Empty;
+                            allmsgstring = string.Empty;
                         }
-                        i++;
+                        anzahlWörter++;
                     }
                     // The leftover partial line goes into the next label. When the word count is a
                     // multiple of three, that label gets empty text.
-                    k++;
-                    switch (k)
+                    zeile++;
+                    switch (zeile)
                     {
                         case 1:
-                            lblMessage.Text = z;
+                            lblMessage.Text = allmsgstring;
                             break;
                         case 2:
-                            lblMessage2.Text = z;
+                            lblMessage2.Text = allmsgstring;
                             break;
                         case 3:
-                            lblMessage3.Text = z;
+                            lblMessage3.Text = allmsgstring;
                             break;
                         case 4:
-                            lblMessage4.Text = z;
+                            lblMessage4.Text = allmsgstring;
                             break;
                         case 5:
-                            lblMessage5.Text = z;
+                            lblMessage5.Text = allmsgstring;
                             break;
                     }
 
