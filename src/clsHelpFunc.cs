@@ -240,10 +240,10 @@ namespace KassePelrivexOrdermanSol
 
             // The target size is truncated to whole pixels.
             Bitmap target = new Bitmap(((int)targetwidth), (int)targetheight);
-            Graphics g__ = Graphics.FromImage((Image)target);
+            Graphics g__ = Graphics.FromImage(target);
 
             g__.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            g__.DrawImage((Image)b_crop, 0, 0, (int)targetwidth, (int)targetheight);
+            g__.DrawImage(b_crop, 0, 0, (int)targetwidth, (int)targetheight);
             g__.Dispose();
             b_crop.Dispose();
 
@@ -396,10 +396,10 @@ namespace KassePelrivexOrdermanSol
             double targetheight = (b_crop.Height * scalefactor);
 
             Bitmap target = new Bitmap(((int)targetwidth), (int)targetheight);
-            Graphics g__ = Graphics.FromImage((Image)target);
+            Graphics g__ = Graphics.FromImage(target);
 
             g__.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            g__.DrawImage((Image)b_crop, 0, 0, (int)targetwidth, (int)targetheight);
+            g__.DrawImage(b_crop, 0, 0, (int)targetwidth, (int)targetheight);
             g__.Dispose();
             b_crop.Dispose();
 
