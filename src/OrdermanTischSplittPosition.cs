@@ -130,8 +130,8 @@ namespace KassePelrivexOrdermanSol
 
                     // Four-digit zero padding keeps the field width that the next int.Parse reads
                     // back.
-                    menge = string.Format("{0:D4}", int.Parse(mild.ToString()));
-                    menge2 = string.Format("{0:D4}", int.Parse(mild2.ToString()));
+                    menge = string.Format("{0:D4}", mild);
+                    menge2 = string.Format("{0:D4}", mild2);
 
                     modiList[i] = GetNewStringTisch();
 
@@ -182,8 +182,8 @@ namespace KassePelrivexOrdermanSol
                     else
                         CheckIfBookedList[i] = true;
 
-                    menge = string.Format("{0:D4}", int.Parse(mild.ToString()));
-                    menge2 = string.Format("{0:D4}", int.Parse(mild2.ToString()));
+                    menge = string.Format("{0:D4}", mild);
+                    menge2 = string.Format("{0:D4}", mild2);
 
                     modiList[i] = GetNewStringTisch();
 
