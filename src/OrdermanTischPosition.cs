@@ -122,8 +122,7 @@ namespace KassePelrivexOrdermanSol
         {
             get
             {
-                string arnr_ = string.Format("{0:F0}", double.Parse(tiarnr));
-                return arnr_;
+                return string.Format("{0:F0}", double.Parse(tiarnr));
             }
         }
 

@@ -406,8 +406,7 @@ namespace KassePelrivexOrdermanSol
         {
             get
             {
-                string arnr_ = string.Format("{0:F0}", double.Parse(tiarnr));
-                return arnr_;
+                return string.Format("{0:F0}", double.Parse(tiarnr));
             }
         }
 
@@ -423,8 +422,7 @@ namespace KassePelrivexOrdermanSol
         {
             get
             {
-                string preis_ = string.Format("{0:F}", double.Parse(tipreis));
-                return preis_;
+                return string.Format("{0:F}", double.Parse(tipreis));
             }
         }
 

@@ -427,7 +427,6 @@ namespace KassePelrivexOrdermanSol
         {
             decimal i;
             long test = 0;
-            string ss = String.Empty;
 
             try
             {
@@ -443,8 +442,7 @@ namespace KassePelrivexOrdermanSol
                 {
                     test = 0;
                 }
-                ss = String.Format("{0:D16}", test);
-                return ss;
+                return String.Format("{0:D16}", test);
             }
             catch
             {
@@ -458,7 +456,6 @@ namespace KassePelrivexOrdermanSol
             {
                 decimal i;
                 long test = 0;
-                string ss = String.Empty;
                 if (decimal.TryParse(s, out i))
                 {
                     // The whole-number part is kept without scaling and truncated toward zero:
@@ -470,8 +467,7 @@ namespace KassePelrivexOrdermanSol
                 {
                     test = 0;
                 }
-                ss = String.Format("{0:D12}", test);
-                return ss;
+                return String.Format("{0:D12}", test);
             }
             catch (Exception)
             {
