@@ -59,11 +59,11 @@ namespace KassePelrivexOrdermanSol
             }
         }
 
-        public static string Conv(int isize)
+        public static string Conv(int iZeichen)
         {
             // Only the low byte is kept, so 256 becomes 0 and 300 becomes 44. The byte is then
             // decoded with code page 850.
-            byte bZeichen = (byte)isize;
+            byte bZeichen = (byte)iZeichen;
             return Encoding.GetEncoding(850).GetString(new byte[] { bZeichen });
         }
 
@@ -240,11 +240,11 @@ namespace KassePelrivexOrdermanSol
 
             // The target size is truncated to whole pixels.
             Bitmap target = new Bitmap(((int)targetwidth), (int)targetheight);
-            Graphics g__ = Graphics.FromImage(target);
+            Graphics g = Graphics.FromImage(target);
 
-            g__.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            g__.DrawImage(b_crop, 0, 0, (int)targetwidth, (int)targetheight);
-            g__.Dispose();
+            g.InterpolationMode = InterpolationMode.HighQualityBicubic;
+            g.DrawImage(b_crop, 0, 0, (int)targetwidth, (int)targetheight);
+            g.Dispose();
             b_crop.Dispose();
 
             Bitmap target2 = new Bitmap(target.Width, target.Height);
@@ -396,11 +396,11 @@ namespace KassePelrivexOrdermanSol
             double targetheight = (b_crop.Height * scalefactor);
 
             Bitmap target = new Bitmap(((int)targetwidth), (int)targetheight);
-            Graphics g__ = Graphics.FromImage(target);
+            Graphics g = Graphics.FromImage(target);
 
-            g__.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            g__.DrawImage(b_crop, 0, 0, (int)targetwidth, (int)targetheight);
-            g__.Dispose();
+            g.InterpolationMode = InterpolationMode.HighQualityBicubic;
+            g.DrawImage(b_crop, 0, 0, (int)targetwidth, (int)targetheight);
+            g.Dispose();
             b_crop.Dispose();
 
             Bitmap target2 = new Bitmap(target.Width, target.Height);
@@ -426,7 +426,7 @@ namespace KassePelrivexOrdermanSol
         public static string ConvStringToString16Stellen(string s)
         {
             decimal i;
-            long test = 0;
+            long zahl = 0;
 
             try
             {
@@ -436,13 +436,13 @@ namespace KassePelrivexOrdermanSol
                     // "0000000000001234". Math.Round on decimal rounds half to even, so "0.125"
                     // gives 12. A negative amount keeps its minus sign before the digits.
                     // Unparsable input gives 16 zeros.
-                    test = (long)Math.Round((i * 100));
+                    zahl = (long)Math.Round((i * 100));
                 }
                 else
                 {
-                    test = 0;
+                    zahl = 0;
                 }
-                return String.Format("{0:D16}", test);
+                return String.Format("{0:D16}", zahl);
             }
             catch
             {
@@ -455,19 +455,19 @@ namespace KassePelrivexOrdermanSol
             try
             {
                 decimal i;
-                long test = 0;
+                long zahl = 0;
                 if (decimal.TryParse(s, out i))
                 {
                     // The whole-number part is kept without scaling and truncated toward zero:
                     // "12.99" gives "000000000012". A value beyond the int range overflows the
                     // cast and the catch returns 12 zeros.
-                    test = (int)i;
+                    zahl = (int)i;
                 }
                 else
                 {
-                    test = 0;
+                    zahl = 0;
                 }
-                return String.Format("{0:D12}", test);
+                return String.Format("{0:D12}", zahl);
             }
             catch (Exception)
             {
@@ -507,7 +507,7 @@ namespace KassePelrivexOrdermanSol
         {
             decimal d = 0;
             int i;
-            String tmp = "+";
+            String vorz = "+";
             try
             {
                 if (decimal.TryParse(text, out d))
@@ -517,19 +517,19 @@ namespace KassePelrivexOrdermanSol
                     i = (int)Math.Round(d * 100);
                     if (i < 0)
                     {
-                        tmp = "-";
+                        vorz = "-";
                         i *= -1;
                     }
                     else
-                        tmp = "+";
+                        vorz = "+";
                 }
                 else
                     i = 0;
-                return tmp + "|" + String.Format("{0:D7}", i);
+                return vorz + "|" + String.Format("{0:D7}", i);
             }
             catch (Exception)
             {
-                return tmp + "|" + String.Format("{0:D7}", 0);
+                return vorz + "|" + String.Format("{0:D7}", 0);
             }
         }
 
@@ -540,7 +540,7 @@ namespace KassePelrivexOrdermanSol
         {
             decimal d = 0;
             int i;
-            String tmp = "+";
+            String vorz = "+";
             try
             {
                 if (decimal.TryParse(text, out d))
@@ -550,19 +550,19 @@ namespace KassePelrivexOrdermanSol
                     i = (int)Math.Round(d * 100);
                     if (i < 0)
                     {
-                        tmp = "-";
+                        vorz = "-";
                         i *= -1;
                     }
                     else
-                        tmp = "+";
+                        vorz = "+";
                 }
                 else
                     i = 0;
-                return tmp + "|" + String.Format("{0:D9}", i);
+                return vorz + "|" + String.Format("{0:D9}", i);
             }
             catch (Exception)
             {
-                return tmp + "|" + String.Format("{0:D9}", 0);
+                return vorz + "|" + String.Format("{0:D9}", 0);
             }
         }
 
@@ -939,9 +939,9 @@ namespace KassePelrivexOrdermanSol
                 // percent in hundredths as ConvDoubleToString2 reads it. Blank lines are skipped.
                 // A line with fewer than three fields ends the read, and an empty list is
                 // returned.
-                using (StreamReader LagerSR = new StreamReader(clsVariablen.GetPathMfserver + "ZA"+ws+".txt", Encoding.GetEncoding(1252)))
+                using (StreamReader ZaSR = new StreamReader(clsVariablen.GetPathMfserver + "ZA"+ws+".txt", Encoding.GetEncoding(1252)))
                 {
-                    while ((strZeile = LagerSR.ReadLine()) != null)
+                    while ((strZeile = ZaSR.ReadLine()) != null)
                     {
                         if (!string.IsNullOrEmpty(strZeile))
                         {
