@@ -345,21 +345,21 @@ namespace KassePelrivexOrdermanSol
                     return;
                 }
 
-                // Each B-KARTE line starts a card. Its short name (kkcb[0]) maps to counter + "#"
-                // + kkcb[1], so the third card's value begins with "3#". A repeated short name
+                // Each B-KARTE line starts a card. Its short name (felder[0]) maps to counter + "#"
+                // + felder[1], so the third card's value begins with "3#". A repeated short name
                 // throws and the error is logged.
                 if (swRead == 1 && input.ToUpper().Contains("B-KARTE"))
                 {
                     kartenCounter++;
                     string aKarte= input.Substring(input.LastIndexOf('=') + 1);
 
-                    string[] kkcb = clsHelpFunc.SplittData(aKarte);
+                    string[] felder = clsHelpFunc.SplittData(aKarte);
 
                     //kommt aus ini Text oder Nr
-                    kartennamen = kartenCounter+"#" + kkcb[1].Trim();
+                    kartennamen = kartenCounter+"#" + felder[1].Trim();
             
                     //kommt aus ini T1
-                    hashKartenKurzBez.Add(kkcb[0].Trim(),kartennamen);
+                    hashKartenKurzBez.Add(felder[0].Trim(),kartennamen);
                 }
                 if (swRead == 1 && input.ToUpper().Contains("B-TAB1"))
                 {
@@ -488,10 +488,10 @@ namespace KassePelrivexOrdermanSol
                         clsVariablen.UseTischplanG=true;
                         tischplan = new List<string>();
                         string aRaum= input.Substring(input.LastIndexOf('=')+1);
-                        string[] kkcb = clsHelpFunc.SplittData(aRaum);
-                        raumbez = kkcb[0].Trim();
+                        string[] felder = clsHelpFunc.SplittData(aRaum);
+                        raumbez = felder[0].Trim();
                         
-                        string[] arrtische = clsHelpFunc.SplittDataKomma(kkcb[1].Trim());
+                        string[] arrtische = clsHelpFunc.SplittDataKomma(felder[1].Trim());
 
                         foreach(string tisch in arrtische)
                         {
