@@ -554,7 +554,7 @@ namespace KassePelrivexOrdermanSol
             }
         }
 
-        public Hashtable HastWSOM
+        public Hashtable HashWSOM
         {
             get
             {

@@ -32,7 +32,7 @@ namespace KassePelrivexOrdermanSol
             {
                 if (ws != null)
                 {
-                    Zeile("INI WS" + ws + " = Orderman " + ini.HastWSOM[ws]);
+                    Zeile("INI WS" + ws + " = Orderman " + ini.HashWSOM[ws]);
                 }
             }
 

@@ -36,7 +36,7 @@ namespace KassePelrivexOrdermanSol.Tests
             Assert.False(ini.FilenotExist);
             Assert.Equal("001", ini.HashOMWS[1001]);
             Assert.Equal("003", ini.HashOMWS[1003]);
-            Assert.Equal(1003, ini.HastWSOM["003"]);
+            Assert.Equal(1003, ini.HashWSOM["003"]);
             Assert.Equal(2, ini.HashOMWS.Count);
             Assert.Equal(Austausch, clsVariablen.Path);
             Assert.Equal("c:\\om\\KASSE", clsVariablen.PathOM);
