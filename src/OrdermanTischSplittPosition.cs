@@ -130,8 +130,8 @@ namespace KassePelrivexOrdermanSol
 
                     // Four-digit zero padding keeps the field width that the next int.Parse reads
                     // back.
-                    menge = string.Format("{0:D4}", int.Parse(mild.ToString()));
-                    menge2 = string.Format("{0:D4}", int.Parse(mild2.ToString()));
+                    menge = string.Format("{0:D4}", mild);
+                    menge2 = string.Format("{0:D4}", mild2);
 
                     modiList[i] = GetNewStringTisch();
 
@@ -182,8 +182,8 @@ namespace KassePelrivexOrdermanSol
                     else
                         CheckIfBookedList[i] = true;
 
-                    menge = string.Format("{0:D4}", int.Parse(mild.ToString()));
-                    menge2 = string.Format("{0:D4}", int.Parse(mild2.ToString()));
+                    menge = string.Format("{0:D4}", mild);
+                    menge2 = string.Format("{0:D4}", mild2);
 
                     modiList[i] = GetNewStringTisch();
 
@@ -406,8 +406,7 @@ namespace KassePelrivexOrdermanSol
         {
             get
             {
-                string arnr_ = string.Format("{0:F0}", double.Parse(tiarnr));
-                return arnr_;
+                return string.Format("{0:F0}", double.Parse(tiarnr));
             }
         }
 
@@ -423,8 +422,7 @@ namespace KassePelrivexOrdermanSol
         {
             get
             {
-                string preis_ = string.Format("{0:F}", double.Parse(tipreis));
-                return preis_;
+                return string.Format("{0:F}", double.Parse(tipreis));
             }
         }
 
