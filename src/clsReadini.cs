@@ -19,7 +19,7 @@ namespace KassePelrivexOrdermanSol
         private Hashtable hashKarteList;
         private string[] arWS;
         string path;
-        string path2;
+        string pathOM;
         string baud;
         string comport;
 
@@ -215,7 +215,7 @@ namespace KassePelrivexOrdermanSol
 
                 if (swRead == 1 && input.ToUpper().Contains("PAOM"))
                 {
-                    path2 = input.Substring(input.LastIndexOf('=') + 1);
+                    pathOM = input.Substring(input.LastIndexOf('=') + 1);
                 }
 
                 if (swRead == 1 && input.ToUpper().Contains("BAUD"))
@@ -582,7 +582,7 @@ namespace KassePelrivexOrdermanSol
         {
             get
             {
-                return path2;
+                return pathOM;
             }
         }
 
