@@ -94,7 +94,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
             btnOK.Click +=new EventHandler(btnOK_Click);
             // OK is handled only through PostbackComplete, so the typed text has reached the form
             // before it is read. The handler in btnOK_Click is empty.
-            PostbackComplete += new EventHandler(frmFremdWae_PostbackComplete);
+            PostbackComplete += new EventHandler(frmRetr_PostbackComplete);
         }
         private void btnRetrZi_Click(object sender, EventArgs e)
         {
@@ -443,7 +443,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void frmFremdWae_PostbackComplete(object sender, EventArgs e)
+        private void frmRetr_PostbackComplete(object sender, EventArgs e)
         {
             if (_isInAction) return; //doppeltes Klicken verhindern
             // Every early return below clears the lock again so the user can correct the entry.

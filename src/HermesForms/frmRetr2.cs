@@ -78,7 +78,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         protected override void OnLoad()
         {
             btnOK.Click +=new EventHandler(btnOK_Click);
-            PostbackComplete += new EventHandler(frmFremdWae_PostbackComplete);
+            PostbackComplete += new EventHandler(frmRetr2_PostbackComplete);
         }
 
         private void btnRetrZi_Click(object sender, EventArgs e)
@@ -265,7 +265,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
             DoPostback();
         }
 
-        private void frmFremdWae_PostbackComplete(object sender, EventArgs e)
+        private void frmRetr2_PostbackComplete(object sender, EventArgs e)
         {
             // Every postback ends up here. The guard allows one reply per show, and each input
             // rejection below clears it again so the user can retry.
