@@ -176,30 +176,30 @@ namespace KassePelrivexOrdermanSol.HermesForms
             // index 4 is "kein Ausdruck" with tag "0".
             lstForm.Group.Clear();
 
-            HF::ListItem today = new HF::ListItem(this.lstForm.Group.Definition);
-            today.Cells[0].Value = "Formular-1";
-            today.Tag = "1";
-            this.lstForm.Group.Add(today);
+            HF::ListItem formular1 = new HF::ListItem(this.lstForm.Group.Definition);
+            formular1.Cells[0].Value = "Formular-1";
+            formular1.Tag = "1";
+            this.lstForm.Group.Add(formular1);
 
-            HF::ListItem Jwoche = new HF::ListItem(this.lstForm.Group.Definition);
-            Jwoche.Cells[0].Value = "Formular-2";
-            Jwoche.Tag = "2";
-            this.lstForm.Group.Add(Jwoche);
+            HF::ListItem formular2 = new HF::ListItem(this.lstForm.Group.Definition);
+            formular2.Cells[0].Value = "Formular-2";
+            formular2.Tag = "2";
+            this.lstForm.Group.Add(formular2);
 
-            HF::ListItem Monat = new HF::ListItem(this.lstForm.Group.Definition);
-            Monat.Cells[0].Value = "Formular-3";
-            Monat.Tag = "3";
-            this.lstForm.Group.Add(Monat);
+            HF::ListItem formular3 = new HF::ListItem(this.lstForm.Group.Definition);
+            formular3.Cells[0].Value = "Formular-3";
+            formular3.Tag = "3";
+            this.lstForm.Group.Add(formular3);
 
-            HF::ListItem Jahr = new HF::ListItem(this.lstForm.Group.Definition);
-            Jahr.Cells[0].Value = "Formular-4";
-            Jahr.Tag = "4";
-            this.lstForm.Group.Add(Jahr);
+            HF::ListItem formular4 = new HF::ListItem(this.lstForm.Group.Definition);
+            formular4.Cells[0].Value = "Formular-4";
+            formular4.Tag = "4";
+            this.lstForm.Group.Add(formular4);
 
-            HF::ListItem Kz = new HF::ListItem(this.lstForm.Group.Definition);
-            Kz.Cells[0].Value = "kein Ausdruck";
-            Kz.Tag = "0";
-            this.lstForm.Group.Add(Kz);
+            HF::ListItem keinAusdruck = new HF::ListItem(this.lstForm.Group.Definition);
+            keinAusdruck.Cells[0].Value = "kein Ausdruck";
+            keinAusdruck.Tag = "0";
+            this.lstForm.Group.Add(keinAusdruck);
         }
 
         private void FillAndereZaList()
