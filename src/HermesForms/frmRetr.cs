@@ -203,10 +203,10 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 {
                     isCanceld = true;
 
-                    Hex tlong = new Hex(e.TransponderId);
+                    Hex hexValue = new Hex(e.TransponderId);
                     // The transponder id always goes out in decimal form here, whatever
                     // ReadNumericNFC says.
-                    long tl = long.Parse(tlong.ToString(), System.Globalization.NumberStyles.HexNumber);
+                    long tl = long.Parse(hexValue.ToString(), System.Globalization.NumberStyles.HexNumber);
                     tag = 1;
                     string p = "CHIP  |" + tl.ToString().PadRight(18) + m;
                     OrdermanFilePCOM.WriteOrdermanFile(p, _ws);
