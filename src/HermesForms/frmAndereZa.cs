@@ -134,7 +134,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
       btnMinus.Click += new System.EventHandler(this.b1_Click);
 
       // Define if we need the '.' or ',' as sign for the komma.
-      if (clsVariablen.schweiz) ((TextWidgetBase)this.btnKomma).Text = ".";
+      if (clsVariablen.schweiz) this.btnKomma.Text = ".";
     }
 
     /// <summary>
@@ -200,7 +200,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         if (((Button)sender).Text == "-")
         {
           // Only one minus sign is allowed; a second press is ignored.
-          if ((((TextWidgetBase)this.txtZabetrag).Text.Contains("-")))
+          if ((this.txtZabetrag.Text.Contains("-")))
             return;
 
           // Allow '-'t only at beginning of the text string
@@ -213,7 +213,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         double _eau_value = 0;
         // Example: text "12" plus key "5" gives "125"; key "," on "12,5" gives "12,5," which fails
         // to parse and is rolled back.
-        this.txtZabetrag.Text = ((TextWidgetBase)this.txtZabetrag).Text + ((Button)sender).Text.ToString();
+        this.txtZabetrag.Text = this.txtZabetrag.Text + ((Button)sender).Text.ToString();
 
         if (!Double.TryParse(this.txtZabetrag.Text, out _eau_value))
         {

@@ -312,7 +312,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
             {
                 try
                 {
-                    SecureByteArray sba_masterSessionKey = value as SecureByteArray;
+                    SecureByteArray sba_masterSessionKey = value;
                     string Filename = "MAK" + device.SerialNumber.ToString() + ".crp";
                     using (FileStream mdDatei = new FileStream(Filename, FileMode.Create))
                     {

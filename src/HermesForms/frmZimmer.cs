@@ -214,7 +214,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     ListItem ienr = new ListItem(ritem);
                     ienr.Cells[0].Value = Zinr;   // Zimmer
                     ienr.Cells[1].Value = Name;   // Bez
-                    ienr.Tag = (Object)item;
+                    ienr.Tag = item;
                     lstZimmer.Group.Add(ienr);
                 }
             }
