@@ -273,7 +273,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
         {
             get
             {
-                SecureByteArray masterKey = null;
                 if (((device.Tag is SecureByteArray) == false) || ((device.Tag as SecureByteArray) == null))
                 {
                     string Filename = "MAK" + device.SerialNumber.ToString() + ".crp";
@@ -293,8 +292,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         catch (CryptographicException)
                         {
                         }
-                        SecureByteArray sba_MasterSessionKey = new SecureByteArray(BA_MasterSessionKey);
-                        device.Tag = sba_MasterSessionKey;
+                        device.Tag = new SecureByteArray(BA_MasterSessionKey);
                     }
                     return device.Tag as SecureByteArray;
                 }
@@ -327,9 +325,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         mdDatei.Close();
                     }
                 }
-                catch (Exception mdEx)
+                catch (Exception)
                 {
-                    string Error = mdEx.Message;
                 }
 
                 device.Tag = value;
@@ -384,7 +381,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
         void crypto_MasterSecretRenewalFinished(object sender, MasterSecretRenewalFinishedEventArgs e)
         {
             StringBuilder sb = new StringBuilder();
-            string resultLog = string.Empty;
             switch (e.Result)
             {
                 case MasterSecretRenewalResult.Canceled:
