@@ -214,7 +214,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             else
             {
-                int value = 0;
                 string rechtespane = "|";
 
                 if (e.TimeoutOccurred)
@@ -229,7 +228,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     Hex hexValue = new Hex(e.TransponderId);
                     // The same 18-character-plus-18-digit layout as NFC numeric mode.
                     long longValue = Int64.Parse(hexValue.ToString(), System.Globalization.NumberStyles.HexNumber);
-                    value = 1;
                     string _buffer = longValue.ToString().PadRight(18) + rechtespane + String.Format("{0:D18}", longValue);
 
                     OrdermanFilePCOM.WriteOrdermanFile("OK", _buffer, _ws);

@@ -190,7 +190,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             else
             {
-                int tag = 0;
                 string m = "|";
                 if (e.Result == ResultEventArgs.ReadOrdercardResult.DataOk)
                 {
@@ -207,7 +206,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     // The transponder id always goes out in decimal form here, whatever
                     // ReadNumericNFC says.
                     long tl = long.Parse(hexValue.ToString(), System.Globalization.NumberStyles.HexNumber);
-                    tag = 1;
                     string p = "CHIP  |" + tl.ToString().PadRight(18) + m;
                     OrdermanFilePCOM.WriteOrdermanFile(p, _ws);
                     this.Destroy();
