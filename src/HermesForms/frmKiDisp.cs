@@ -83,9 +83,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
             if (lstRedisp.Group.Count > 0)
             {
-                var selectedItem = lstRedisp.Group[lstRedisp.Group.Count - 1];
-                // The selection is cleared each showing, so OK needs a fresh tap; the last-row
-                // lookup picks nothing.
+                // The selection is cleared each showing, so OK needs a fresh tap.
                 _uebergabe = String.Empty;
             }
         }
