@@ -208,9 +208,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     string Name = data[0].Trim();
                     string Tbnr = data[4].Trim();
                     clsZimmerTisch item = new clsZimmerTisch(Zinr, Tbnr);
-                    // This record is built but never added. Only the ListItem below reaches the
-                    // list.
-                    Record record = new Record(ritem);
                     ListItem ienr = new ListItem(ritem);
                     ienr.Cells[0].Value = Zinr;   // Zimmer
                     ienr.Cells[1].Value = Name;   // Bez
@@ -588,12 +585,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     rows2 = table.Select("zizinr > 0", "zizinr ASC");
                 }
 
-                pos = 2;
-                int maxCount = table.Rows.Count;
-                if (maxCount == 0)
-                    maxCount = 1;
-
-                int progRange = 100 / maxCount;
                 pos = 3;
 
                 // Record ids count up from 7000 across both sets. The name set starts at 7000, and
@@ -762,12 +753,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     rows2 = table.Select("zizinr > 0", "zizinr ASC");
                 }
 
-                pos = 2;
-                int maxCount = table.Rows.Count;
-                if (maxCount == 0)
-                    maxCount = 1;
-
-                int progRange = 100 / maxCount;
                 pos = 3;
 
                 int records = 7500;
@@ -923,12 +908,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     rows2 = table.Select("zizinr > 0", "zizinr ASC");
                 }
 
-                pos = 2;
-                int maxCount = table.Rows.Count;
-                if (maxCount == 0)
-                    maxCount = 1;
-
-                int progRange = 100 / maxCount;
                 pos = 3;
 
                 int records = 7750;
