@@ -94,7 +94,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
             btnOK.Click +=new EventHandler(btnOK_Click);
             // OK is handled only through PostbackComplete, so the typed text has reached the form
             // before it is read. The handler in btnOK_Click is empty.
-            PostbackComplete += new EventHandler(frmFremdWae_PostbackComplete);
+            PostbackComplete += new EventHandler(frmRetr_PostbackComplete);
         }
         private void btnRetrZi_Click(object sender, EventArgs e)
         {
@@ -190,7 +190,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
             }
             else
             {
-                int tag = 0;
                 string m = "|";
                 if (e.Result == ResultEventArgs.ReadOrdercardResult.DataOk)
                 {
@@ -203,11 +202,10 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 {
                     isCanceld = true;
 
-                    Hex tlong = new Hex(e.TransponderId);
+                    Hex hexValue = new Hex(e.TransponderId);
                     // The transponder id always goes out in decimal form here, whatever
                     // ReadNumericNFC says.
-                    long tl = long.Parse(tlong.ToString(), System.Globalization.NumberStyles.HexNumber);
-                    tag = 1;
+                    long tl = long.Parse(hexValue.ToString(), System.Globalization.NumberStyles.HexNumber);
                     string p = "CHIP  |" + tl.ToString().PadRight(18) + m;
                     OrdermanFilePCOM.WriteOrdermanFile(p, _ws);
                     this.Destroy();
@@ -443,7 +441,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void frmFremdWae_PostbackComplete(object sender, EventArgs e)
+        private void frmRetr_PostbackComplete(object sender, EventArgs e)
         {
             if (_isInAction) return; //doppeltes Klicken verhindern
             // Every early return below clears the lock again so the user can correct the entry.
