@@ -177,11 +177,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     foreach (string beilstr in _omdaten.OMList)
                     {
                         String[] elembeil = clsHelpFunc.SplittData(beilstr);
-                        string ziffer = elembeil[0];
                         string beilname = elembeil[1].Trim();
-                        string sortOrder = elembeil[2];
                         double bpreis = clsHelpFunc.GetDoubleFromString(elembeil[2]);
-                        string nameGr = elembeil[3];
                         _minAnzahl = int.Parse(elembeil[5]);
                         _maxAnzahl = int.Parse(elembeil[6]);
 
