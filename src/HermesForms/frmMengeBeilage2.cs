@@ -161,10 +161,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         }
                         else
                         {
-                            // The formatted buffer is not sent; on success the popup only hides
+                            // Nothing is sent; on success the popup only hides
                             // and marks itself as not shown.
-                            string _buffer = String.Format("{0:D4}", menge) + "|";
-
                             Hide();
                             _isShown = false;
                         }
