@@ -196,7 +196,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
         private void lstOrdisp_CellButtonClick(object sender, ListCellButtonClickEventArgs e)
         {
-            string path = e.CellIndex.ToString();
             try
             {
                 if (e.Item != null)
@@ -221,7 +220,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         }
                         e.Item.TemplateName = "Def2";
                         _oldIndex = this.lstOrdisp.Group.IndexOf(e.Item);
-                        string x = clsHelpFunc.ConvStringToString16Stellen(e.Item.Cells[1].Value.ToString());
                         string bet = clsHelpFunc.CheckSchweiz(e.Item.Cells[1].Value.ToString());
                         // Decimal.Parse throws when the cell text is not a number. The catch then
                         // leaves _uebergabe and the old selection value in place, although the
