@@ -264,7 +264,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
             string menge;
             string posText;
             string oman = "";
-            string cOMA = string.Empty;
             try
             {
                 // The list is rebuilt from scratch for each order passed in.
