@@ -240,7 +240,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
                                 string retvalstr = pos + "|" + string.Format("{0:d4}", retval)
                                     + _uebergabe;
 
-                                string[] splitresult = clsHelpFunc.SplittData(_uebergabe);
                                 OrdermanFilePCOM.WriteOrdermanFile("UPDATETI", retvalstr, _ws);
                                 Hide();
                             }
