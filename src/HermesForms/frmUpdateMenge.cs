@@ -68,7 +68,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         /// <summary>
         /// Quantity preset for cancellation; an entry above it is refused.
         /// </summary>
-        private int vlgStornoMenge = 0;
+        private int vglStornoMenge = 0;
         #endregion
 
         protected override void OnLoad()
@@ -88,7 +88,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 lblText.Text = string.Empty;
                 // Daten2 must be a whole number here, or int.Parse throws.
                 txtMenge.Text = int.Parse(_omdaten.Daten2).ToString();
-                vlgStornoMenge = int.Parse(_omdaten.Daten2);
+                vglStornoMenge = int.Parse(_omdaten.Daten2);
                 this.txtMenge.SetFocus();
             }
             else
@@ -147,7 +147,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 {
                     // Rejects more than 9999, or more than the preset quantity; SetFocus restores
                     // the preset.
-                    if (retval > 9999 || retval > vlgStornoMenge)
+                    if (retval > 9999 || retval > vglStornoMenge)
                     {
                         this.SetFocus();
                     }
@@ -258,7 +258,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         {
             if (_isStornomenge)
             {
-                txtMenge.Text = vlgStornoMenge.ToString();
+                txtMenge.Text = vglStornoMenge.ToString();
                 this.txtMenge.SetFocus();
             }
             else
