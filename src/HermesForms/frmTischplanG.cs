@@ -352,8 +352,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
             bool isMessage = true;
 
-            string RWResult = "|";
-
             // Once one tag has been accepted, any further results are ignored until a new read
             // clears nfcread in btnResInfo_Click.
             if (nfcread)
@@ -411,10 +409,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     }
                     if (isMessage) break;
 
-                    RWResult = uidResult2;
-
                     // A card choice sends no table, so the stored table number is reset to 0.
-                    OrdermanFilePCOM.WriteOrdermanFile("T-OC", RWResult, _ws);
+                    OrdermanFilePCOM.WriteOrdermanFile("T-OC", uidResult2, _ws);
                     tischnummer = clsHelpFunc.ConvStringToString16Stellen("0");
 
                     Hide();
@@ -858,9 +854,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         if (_isInAction) return;
                         _isInAction = true;
 
-                        string vglTnr = clsHelpFunc.ConvStringToString16Stellen(e.Item.Tag.ToString());
-
-                        this.tischnummer = vglTnr;
+                        this.tischnummer = clsHelpFunc.ConvStringToString16Stellen(e.Item.Tag.ToString());
 
                         OrdermanFilePCOM.WriteOrdermanFile(this.tischnummer, _ws);
                         // The table number goes to the till as 16 digits in hundredths, and the
