@@ -480,19 +480,19 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         return;
                     }
 
-                    string err = clsHelpFunc.CheckSchweiz(this.txtTischnummer.Text);
+                    string eingabe = clsHelpFunc.CheckSchweiz(this.txtTischnummer.Text);
 
                     double d = 0;
 
                     // A number is only accepted if the text returned by CheckSchweiz parses as a
                     // number. It is then sent as 16 digits in hundredths, which also parse as
                     // Int64 for the current table; "3.5" gives 0000000000000350.
-                    if (double.TryParse(err, out d))
+                    if (double.TryParse(eingabe, out d))
                     {
-                        err = clsHelpFunc.ConvStringToString16Stellen(err);
+                        eingabe = clsHelpFunc.ConvStringToString16Stellen(eingabe);
 
-                        OrdermanFilePCOM.WriteOrdermanFile(err, _ws);
-                        this._omdaten.Tischnummer = Int64.Parse(err);
+                        OrdermanFilePCOM.WriteOrdermanFile(eingabe, _ws);
+                        this._omdaten.Tischnummer = Int64.Parse(eingabe);
 
                         tischnummer = clsHelpFunc.ConvStringToString16Stellen("0");
 
