@@ -44,7 +44,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         private OrdermanDaten _omdaten;
         private bool _isInAction = false;
         private int _oldIndex = -1;
-        private int lstCount = 0;
+        private int _kartenIndex = 0;
         private string karteKurzBez = string.Empty;
         private string vglKarte = string.Empty;
 
@@ -71,7 +71,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         public frmFunktionen(IHermesDevice device, string ws, List<string> list, OrdermanDaten omdaten)
             : base(device)
         {
-            lstCount = 0;
+            _kartenIndex = 0;
             _ws = ws;
             _parameter = list;
             _omdaten = omdaten;
@@ -142,7 +142,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
             // card actually changed.
             vglKarte = _omdaten.KarteLautEinstellungen;
             karteKurzBez = _omdaten.KarteLautEinstellungen;
-		    lstCount = 0;
+		    _kartenIndex = 0;
             lstKarte.Visible = false;
             _oldIndex = -1;
             btnArtikel.Tag = "T-AR";
@@ -292,7 +292,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     {
                         _lstKarten.Add(entry.Key.ToString());
                         if (entry.Key.ToString() == _omdaten.Kartennamen)
-                            lstCount = count;
+                            _kartenIndex = count;
                         count++;
                     }
                 }
@@ -349,14 +349,14 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 return;
             // Each press steps to the next card and wraps to the first after the last, e.g. with 3
             // cards: 0, 1, 2, 0.
-            lstCount++;
-            if (lstCount == _lstKarten.Count)
-                lstCount = 0;
+            _kartenIndex++;
+            if (_kartenIndex == _lstKarten.Count)
+                _kartenIndex = 0;
 
-            btnKarte.Text = "Karte: " + _lstKarten[lstCount].Substring(2);
+            btnKarte.Text = "Karte: " + _lstKarten[_kartenIndex].Substring(2);
             foreach (DictionaryEntry entry in clsVariablen.hashKarteList)
             {
-                if (entry.Key.ToString() == _lstKarten[lstCount])
+                if (entry.Key.ToString() == _lstKarten[_kartenIndex])
                 {
                     _omdaten.HashTabKarte = (Hashtable)entry.Value;
                     _omdaten.Kartennamen = entry.Key.ToString();
