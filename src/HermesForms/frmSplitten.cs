@@ -443,7 +443,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         /// <returns></returns>
         private bool CheckItemForSorter(ListItem item)
         {
-            bool isTrue = false;
+            bool gefunden = false;
             try
             {
                 ItemTagObj akt = (ItemTagObj)item.Tag;
@@ -460,7 +460,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                             // the full move.
                             if (akt1.Sorter == akt.Sorter)
                             {
-                                isTrue = true;
+                                gefunden = true;
                                 ListCellButtonClickEventArgs ap = new ListCellButtonClickEventArgs(ali, 4, new Point(0, 0));
                                 // Moves the item's whole left quantity, as Cells[0] still holds it
                                 // at this point.
@@ -472,7 +472,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                                 ItemTagObj akt2 = (ItemTagObj)child.Tag;
                                 if (akt2.Sorter == akt.Sorter)
                                 {
-                                    isTrue = true;
+                                    gefunden = true;
                                     ListCellButtonClickEventArgs ap = new ListCellButtonClickEventArgs(child, 4, new Point(0, 0));
                                     _eingabe = child.Cells[0].Value.ToString();
                                     SplittItems(ap);
@@ -481,13 +481,13 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         }
                     }
                 }
-                return isTrue;
+                return gefunden;
             }
             catch (Exception ex)
             {
 
                 clsVariablen._logger.ErrorException("CheckItemForSorter", ex);
-                return isTrue;
+                return gefunden;
             }
         }
 
@@ -503,7 +503,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
         private void SplittItems(ListCellButtonClickEventArgs e)
         {
             int index = 0;
-            bool isTrue = false;
+            bool verschoben = false;
             if (e.Item != null)
             {
                 int minus = 0;
@@ -544,7 +544,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         { plus = plus - 1; minus = minus + 1; }
                         else { plus = plus + 1; minus = minus - 1; }
                     }
-                    isTrue = true;
+                    verschoben = true;
                 }
                 if (e.CellIndex == 4)
                 {
@@ -560,9 +560,9 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         { minus = minus - 1; plus = plus + 1; }
                         else { minus = minus + 1; plus = plus - 1; }
                     }
-                    isTrue = true;
+                    verschoben = true;
                 }
-                if (isTrue)
+                if (verschoben)
                 {
                     e.Item.Cells[0].Value = plus.ToString();
                     // An empty right cell stands for zero. CalculateSummen and FillSplittList both
