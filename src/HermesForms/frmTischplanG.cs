@@ -352,8 +352,6 @@ namespace KassePelrivexOrdermanSol.HermesForms
 
             bool isMessage = true;
 
-            string RWResult = "|";
-
             // Once one tag has been accepted, any further results are ignored until a new read
             // clears nfcread in btnResInfo_Click.
             if (nfcread)
@@ -411,10 +409,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                     }
                     if (isMessage) break;
 
-                    RWResult = uidResult2;
-
                     // A card choice sends no table, so the stored table number is reset to 0.
-                    OrdermanFilePCOM.WriteOrdermanFile("T-OC", RWResult, _ws);
+                    OrdermanFilePCOM.WriteOrdermanFile("T-OC", uidResult2, _ws);
                     tischnummer = clsHelpFunc.ConvStringToString16Stellen("0");
 
                     Hide();
@@ -484,19 +480,19 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         return;
                     }
 
-                    string err = clsHelpFunc.CheckSchweiz(this.txtTischnummer.Text);
+                    string eingabe = clsHelpFunc.CheckSchweiz(this.txtTischnummer.Text);
 
                     double d = 0;
 
                     // A number is only accepted if the text returned by CheckSchweiz parses as a
                     // number. It is then sent as 16 digits in hundredths, which also parse as
                     // Int64 for the current table; "3.5" gives 0000000000000350.
-                    if (double.TryParse(err, out d))
+                    if (double.TryParse(eingabe, out d))
                     {
-                        err = clsHelpFunc.ConvStringToString16Stellen(err);
+                        eingabe = clsHelpFunc.ConvStringToString16Stellen(eingabe);
 
-                        OrdermanFilePCOM.WriteOrdermanFile(err, _ws);
-                        this._omdaten.Tischnummer = Int64.Parse(err);
+                        OrdermanFilePCOM.WriteOrdermanFile(eingabe, _ws);
+                        this._omdaten.Tischnummer = Int64.Parse(eingabe);
 
                         tischnummer = clsHelpFunc.ConvStringToString16Stellen("0");
 
@@ -858,9 +854,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         if (_isInAction) return;
                         _isInAction = true;
 
-                        string vglTnr = clsHelpFunc.ConvStringToString16Stellen(e.Item.Tag.ToString());
-
-                        this.tischnummer = vglTnr;
+                        this.tischnummer = clsHelpFunc.ConvStringToString16Stellen(e.Item.Tag.ToString());
 
                         OrdermanFilePCOM.WriteOrdermanFile(this.tischnummer, _ws);
                         // The table number goes to the till as 16 digits in hundredths, and the
