@@ -964,7 +964,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
                 // Rekorr always sends a 16-digit table. When none has been chosen yet, that is 0.
                 if (string.IsNullOrEmpty(tischnummer))
                 {
-                    this.tischnummer = tischnummer = clsHelpFunc.ConvStringToString16Stellen("0");
+                    this.tischnummer = clsHelpFunc.ConvStringToString16Stellen("0");
                 }
 
                 OrdermanFilePCOM.WriteOrdermanFile("T-REKORR", tischnummer, _ws);
@@ -1066,7 +1066,7 @@ namespace KassePelrivexOrdermanSol.HermesForms
             this.keyboardTi.Visible = false;
             this.txtTischnummer.Visible = false;
 
-            this.tischnummer = tischnummer = clsHelpFunc.ConvStringToString16Stellen("0");
+            this.tischnummer = clsHelpFunc.ConvStringToString16Stellen("0");
 
             this.lblBedienerTG.Text = _omdaten.Bedienername;
 
