@@ -161,8 +161,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         }
                         else
                         {
-                            // Nothing is sent; on success the popup only hides
-                            // and marks itself as not shown.
+                            // Nothing is sent; on success the popup only hides and marks itself
+                            // as not shown.
                             Hide();
                             _isShown = false;
                         }

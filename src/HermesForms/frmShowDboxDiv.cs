@@ -73,8 +73,8 @@ namespace KassePelrivexOrdermanSol.HermesForms
                         {
                             zeile++;
 
-                            // Setting anzahlWörter to 0 here, followed by the anzahlWörter++ below, makes the
-                            // next line start counting at 1.
+                            // Setting anzahlWörter to 0 here, followed by the anzahlWörter++
+                            // below, makes the next line start counting at 1.
                             anzahlWörter = 0;
                             // There are only five labels, so full lines after the fifth are not
                             // displayed.
